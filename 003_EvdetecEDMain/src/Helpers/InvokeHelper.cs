@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Threading;
+
+namespace Evdetec.ED.Main.Helpers
+{
+    public static class InvokeHelper
+    {
+        /// <summary>
+        /// Runs inline when already on the dispatcher thread; Invoke from that thread would
+        /// re-enter instead.
+        /// </summary>
+        public static void Invoke(Dispatcher dispatcher, Action method)
+        {
+            if (dispatcher.CheckAccess())
+            {
+                method();
+                return;
+            }
+
+            dispatcher.Invoke(method);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace Evdetec.ED.Main.Helpers
+{
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Data;
+
+    public static class ValidationHelper
+    {
+        /// <summary>
+        /// Does nothing if the property has no binding.
+        /// </summary>
+        public static void ClearInvalid(DependencyObject control, DependencyProperty dependencyProperty)
+        {
+            var theBindingExpression = BindingOperations.GetBindingExpression(control, dependencyProperty);
+            if (theBindingExpression != null)
+            {
+                Validation.ClearInvalid(theBindingExpression);
+            }
+        }
+
+        public static void MarkInvalid(DependencyObject control, DependencyProperty dependencyProperty, string errorContent)
+        {
+            var theBindingExpression = BindingOperations.GetBindingExpression(control, dependencyProperty);
+            if (theBindingExpression != null)
+            {
+                // The error is marked manually; ExceptionValidationRule only fills the rule slot
+                // and is never evaluated.
+                Validation.MarkInvalid(theBindingExpression, new ValidationError(new ExceptionValidationRule(), theBindingExpression, errorContent, null));
+            }
+        }
+    }
+}
