@@ -6,8 +6,6 @@ using Evdetec.ED.Main.Localization.Tray;
 
 namespace Evdetec.ED.Main.Helpers
 {
-    using Localization.Views;
-
     public class MessageTranslator
     {
         private readonly Dictionary<LocalizableMessage, String> _messageDictionary = new Dictionary<LocalizableMessage, String>();

@@ -11,7 +11,7 @@ namespace Evdetec.ED.Main.Models {
     /// False maps to HardwareKey and never to Both.
     /// </summary>
     public static string GetKeyTypeId(bool isSoftwareKey) {
-      return GetKeyTypeId(isSoftwareKey ? KeyType.Software : KeyType.HardwareKey);
+      return GetKeyTypeId(isSoftwareKey ? KeyType.SoftwareKey : KeyType.HardwareKey);
     }
   }
 }
