@@ -312,7 +312,7 @@ namespace Evdetec.ED.Main.Models
                 _logger.LogException(exception);
             }
 
-            if (shareKey == null || shareKey.Units != null || shareKey.Users.Length > 1)
+            if (shareKey == null || shareKey.Units != null || (shareKey.Users != null && shareKey.Users.Length > 1))
             {
                 return;
             }

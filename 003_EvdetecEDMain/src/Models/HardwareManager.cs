@@ -160,10 +160,17 @@ namespace Evdetec.ED.Main.Models {
 
           // Cancelling the credentials dialog leaves both the dongle and the server untouched.
           if (credentials.IsNeedCancelAction) {
+            work.Cancel();
             return false;
           }
 
-          _cryptographyService.UpdateHardwareKey(hardwareKey);
+          try {
+            _cryptographyService.UpdateHardwareKey(hardwareKey);
+          } catch (ErrorRequestException) {
+            // Cancelled here, before the using block ends it as a success.
+            work.Cancel();
+            throw;
+          }
           var resultKey = _cryptographyService.GetKey(KeyType.Both);
           // The expiry comes from the server's answer and not from the dongle, so it reflects the
           // licence just granted.

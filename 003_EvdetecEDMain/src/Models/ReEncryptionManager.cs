@@ -50,7 +50,9 @@ namespace Evdetec.ED.Main.Models {
       }
 
       // Decrypts into a temporary target. That file is then encrypted again with the hardware key.
-      manager.Decrypt(String.Empty);
+      if (!manager.Decrypt(String.Empty)) {
+        return null;
+      }
 
       string encryptedFileName = manager.TargetFileName;
 
@@ -131,8 +133,8 @@ namespace Evdetec.ED.Main.Models {
 
     private void WorkerOnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
       // A null result means the re-encryption failed or was stopped. An exception inside the
-      // worker also gives null, because reading Result is avoided.
-      RaiseReEncryptionEnd(e.Result as string);
+      // worker also gives null: Result is read only when the worker did not fail.
+      RaiseReEncryptionEnd(e.Error == null ? e.Result as string : null);
     }
 
     #endregion
