@@ -95,7 +95,7 @@ namespace Evdetec.ED.Main.Cryptography
             for (int i = 0; i < nCount; i++)
             {
                 pDongle[i] = (DongleContext)Marshal.PtrToStructure(
-                        new IntPtr(pStruct.ToInt32() + i * nStructSize), typeof(DongleContext));
+                        new IntPtr(pStruct.ToInt64() + i * nStructSize), typeof(DongleContext));
             }
 
             free_enum(pStruct);
