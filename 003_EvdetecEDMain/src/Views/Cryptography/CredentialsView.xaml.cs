@@ -67,11 +67,11 @@ namespace Evdetec.ED.Main.Views.Cryptography
 
         private void LoginTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Emptying the login box clears its Tag mark, and other edits leave existing marks in
+            // Emptying the login box clears its mark, and other edits leave existing marks in
             // place.
             if(LoginTextBox.Text.Length == 0)
             {
-                ValidationHelper.ClearInvalid(LoginTextBox, TextBox.TagProperty);
+                ValidationHelper.ClearInvalid(LoginTextBox, TextBox.TextProperty);
             }
         }
 
