@@ -105,15 +105,21 @@ namespace Evdetec.Server
 
         private static string FindCertificate()
         {
-            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location));
-            for (; dir != null; dir = dir.Parent)
+            // The assembly's own folder (CodeBase: test runners may run a shadow copy), then the
+            // application and current folders.
+            var starts = new[] { Path.GetDirectoryName(new Uri(typeof(StandInServer).Assembly.CodeBase).LocalPath),
+                                 AppDomain.CurrentDomain.BaseDirectory, Environment.CurrentDirectory };
+            foreach (string start in starts)
             {
-                foreach (string candidate in new[] { Path.Combine(dir.FullName, "certs", "server.pfx"),
-                                                     Path.Combine(dir.FullName, "stubs", "EvdetecServer", "certs", "server.pfx") })
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    if (File.Exists(candidate))
+                    foreach (string candidate in new[] { Path.Combine(dir.FullName, "certs", "server.pfx"),
+                                                         Path.Combine(dir.FullName, "stubs", "EvdetecServer", "certs", "server.pfx") })
                     {
-                        return candidate;
+                        if (File.Exists(candidate))
+                        {
+                            return candidate;
+                        }
                     }
                 }
             }
@@ -137,7 +143,8 @@ namespace Evdetec.Server
                     }
                     continue;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                // A thread of its own, so slow handshakes never hold up the client's pool callbacks.
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
