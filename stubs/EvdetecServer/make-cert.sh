@@ -6,13 +6,18 @@ set -e
 cd "$(dirname "$0")"
 mkdir -p certs
 cd certs
+store="${XDG_CONFIG_HOME:-$HOME/.config}/.mono/new-certs/Trust"
 
-# The CA counts as trusted when cert-sync has put a file with its bytes in the Mono user store.
+der() {
+    openssl x509 -in "$1" -outform DER 2>/dev/null | od -An -tx1 | tr -d ' \n'
+}
+
+# The CA counts as trusted when a certificate in Mono's user store is byte for byte the CA.
 trusted() {
-    local der
-    der=$(openssl x509 -in ca.crt -outform DER | od -An -tx1 | tr -d ' \n')
-    for f in "${XDG_CONFIG_HOME:-$HOME/.config}"/.mono/new-certs/Trust/*; do
-        [ -f "$f" ] && [ "$(od -An -tx1 "$f" | tr -d ' \n')" = "$der" ] && return 0
+    local mine f
+    mine=$(der ca.crt)
+    for f in "$store"/*; do
+        [ -f "$f" ] && [ "$(der "$f")" = "$mine" ] && return 0
     done
     return 1
 }
@@ -23,8 +28,9 @@ fi
 
 if [ ! -f ca.crt ] || [ ! -f server.pfx ]; then
     rm -f ca.* server.*
+    # A name of its own per CA: the store files are named by subject hash.
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -sha256 -keyout ca.key -out ca.crt \
-        -subj "/CN=Evdetec Test CA" \
+        -subj "/CN=Evdetec Test CA $(openssl rand -hex 4)" \
         -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
     openssl req -newkey rsa:2048 -nodes -sha256 -keyout server.key -out server.csr -subj "/CN=127.0.0.1" 2>/dev/null
     printf '%s\n' "basicConstraints=CA:FALSE" "keyUsage=critical,digitalSignature,keyEncipherment" \
@@ -35,4 +41,12 @@ if [ ! -f ca.crt ] || [ ! -f server.pfx ]; then
         -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
 fi
 
-cert-sync --quiet --user ca.crt
+# cert-sync makes the user store hold exactly the list it is given, so the list keeps what the
+# store already trusts and adds the CA.
+: > trust.pem
+for f in "$store"/*; do
+    [ -f "$f" ] && openssl x509 -in "$f" >> trust.pem 2>/dev/null || true
+done
+cat ca.crt >> trust.pem
+cert-sync --quiet --user trust.pem
+rm -f trust.pem
