@@ -183,7 +183,7 @@ namespace Evdetec.Server
         /// Reads the Request envelope, picks the RequestParam subtype by command and runs its
         /// handler under the state lock.
         /// </summary>
-        internal string Handle(string requestJson)
+        private string Handle(string requestJson)
         {
             var response = new Response(Response.ResultInvalid);
             try
