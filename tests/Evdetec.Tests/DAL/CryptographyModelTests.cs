@@ -61,6 +61,7 @@ namespace Evdetec.Tests.DAL
             FileParam file = GetKeyFile(added.Item1, InitVector);
             Assert.Equal("1", file.ItemResult);
             Assert.Equal(added.Item2, file.DataKey);
+            Assert.Equal("report.txt", file.OriginalFileName);
             Assert.NotEqual("1", GetKeyFile(added.Item1, "ff" + InitVector.Substring(2)).ItemResult);
         }
 
