@@ -344,10 +344,10 @@ namespace Evdetec.ED.Main.ViewModels
                 case LoginStatus.Timedout:
                     User.Instance.LoginUser = null;
                     // LoginUser is cleared before Logout(true) runs, and the timer stops so that
-                    // no further expiry checks happen.
+                    // no further expiry checks happen. EndWork shows the session-timeout notice.
                     _accountService.Logout(true);
                     _sessionCheckTimer.Stop();
-                    NotifyUser(WorkStatus.CancelWork, WorkAction.SessionTimedout);
+                    NotifyUser(WorkStatus.EndWork, WorkAction.SessionTimedout);
                     break;
                 case LoginStatus.Logouted:
                     User.Instance.LoginUser = null;

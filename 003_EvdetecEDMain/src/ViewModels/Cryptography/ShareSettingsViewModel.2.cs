@@ -9,4 +9,7 @@ using Evdetec.ED.Main.ViewModels.Dialog;
 
 namespace Evdetec.ED.Main.ViewModels.Cryptography
 {
+    public partial class ShareSettingsViewModel
+    {
+    }
 }

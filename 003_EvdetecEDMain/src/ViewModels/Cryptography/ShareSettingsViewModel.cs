@@ -10,7 +10,7 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
     /// Dialog variant: share and cancel only set DialogResult, leaving the caller to read the
     /// lists.
     /// </summary>
-    public class ShareSettingsViewModel : SharedKeyViewModelBase, IDialogViewModel
+    public partial class ShareSettingsViewModel : SharedKeyViewModelBase, IDialogViewModel
     {
         public ShareSettingsViewModel(DialogSetting setting)
         {

@@ -4,7 +4,7 @@ using System.Linq;
 using Evdetec.CustomControls.Converters;
 using Evdetec.ED.Main.Localization.Cryptography;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Evdetec.ED.Main.Models;
 using Evdetec.ED.Main.Services;
 using Evdetec.ED.Main.Services.Contracts;

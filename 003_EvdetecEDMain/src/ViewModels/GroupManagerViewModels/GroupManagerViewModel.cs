@@ -625,13 +625,13 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
                     CustomDialogIcons.Question);
                 if (result == CustomDialogResults.OK)
                 {
+                    // The selection is cleared first, so the delete command removes exactly the
+                    // unconnected users marked below.
+                    DiagramViewModel.ClearSelectedItemsCommand.Execute(null);
                     foreach (UserDesignerItemViewModel isolatedUserItem in isolatedUserItems)
                     {
                         isolatedUserItem.IsSelected = true;
                     }
-                    // The selected flags set above are what the delete command removes. The exact
-                    // selection that remains depends on DiagramViewModel.
-                    DiagramViewModel.ClearSelectedItemsCommand.Execute(null);
                     ExecuteDeleteSelectedItemsCommand();
                 }
                 else
