@@ -1,6 +1,7 @@
 using Evdetec.ED.Main.Localization.Cryptography;
 using Evdetec.ED.Main.Localization.Login;
 using Evdetec.ED.Main.Localization.Register;
+using Evdetec.ED.Main.Localization.Tray;
 
 namespace Evdetec.ED.Main.Helpers
 {
@@ -22,12 +23,15 @@ namespace Evdetec.ED.Main.Helpers
             replacer.Register("The server closed the connection without a reply.", CryptographyStrings.NoConnectionWithServer);
 
             // err_msg texts of the server.
-            replacer.Register("Invalid email or password.", MessageTranslator.Instance.GetMessage(LocalizableMessage.InvalidEmailOrPasswordError));
-            replacer.Register("Email is not validated.", LoginStrings.CantLoginEmailNotValidated);
-            replacer.Register("Email already registered.", LoginStrings.EmailAlreadyRegistered);
+            replacer.Register("Invalid login or password.", MessageTranslator.Instance.GetMessage(LocalizableMessage.InvalidEmailOrPasswordError));
+            replacer.Register("User not found.", LoginStrings.AccountNotFoundError);
+            replacer.Register("Invalid given user state.", LoginStrings.CantLoginEmailNotValidated);
+            replacer.Register("User with this login is already registered.", LoginStrings.EmailAlreadyRegistered);
             replacer.Register("Invalid confirmation code.", LoginStrings.InvalidCustomerID);
             replacer.Register("Current password is invalid.", RegisterStrings.CurrentPasswordisInvalid);
-            replacer.Register("Invalid application version.", CryptographyStrings.InvalidGoCryptVersion);
+            replacer.Register("The given file does not belong to the user.", CryptographyStrings.GivenFileDoesNotBelongUser);
+            replacer.Register("The key is registered to another user.", CryptographyStrings.DongleRegisteredByAnotherUser);
+            replacer.Register("A unit with this name already exists.", TrayStrings.GroupAlreadyExists);
 
             return replacer;
         }
