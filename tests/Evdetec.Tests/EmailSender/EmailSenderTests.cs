@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Evdetec.Utils.MAPI;
+using Xunit;
+
+namespace Evdetec.Tests.EmailSender
+{
+    /// <summary>
+    /// Runs Evdetec.EmailSender's Main in-process; the Simple MAPI stand-in (libmapi32.so beside the
+    /// test assembly) writes each message it is handed to the file named by MAPI_OUTBOX.
+    /// </summary>
+    public class EmailSenderTests : IDisposable
+    {
+        private readonly string _folder;
+        private readonly string _outbox;
+        private readonly string _previousOutbox;
+
+        /// <summary>
+        /// xunit shadow-copies the assemblies, and Mono looks for the stand-in beside the loaded
+        /// Evdetec.Utils.dll, so it is copied there once.
+        /// </summary>
+        static EmailSenderTests()
+        {
+            Assembly utils = typeof(EmailWrapper).Assembly;
+            string loaded = Path.Combine(Path.GetDirectoryName(utils.Location), "libmapi32.so");
+            string built = Path.Combine(Path.GetDirectoryName(new Uri(utils.CodeBase).LocalPath), "libmapi32.so");
+            if (!File.Exists(loaded))
+            {
+                File.Copy(built, loaded);
+            }
+        }
+
+        public EmailSenderTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "emailsender-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+            _outbox = Path.Combine(_folder, "outbox.txt");
+            _previousOutbox = Environment.GetEnvironmentVariable("MAPI_OUTBOX");
+            Environment.SetEnvironmentVariable("MAPI_OUTBOX", _outbox);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("MAPI_OUTBOX", _previousOutbox);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void SendsTheFileToEveryRecipientAndDeletesTheOriginal()
+        {
+            string file = NewFile("report.pdf.enc");
+
+            int exitCode = Run("-i", file, "-u", "anna@example.com;ben@example.com", "--deleteOriginal");
+
+            Assert.Equal(0, exitCode);
+            string message = File.ReadAllText(_outbox);
+            Assert.Contains("To: anna@example.com", message);
+            Assert.Contains("To: ben@example.com", message);
+            Assert.Contains("Attachment: " + file + " (report.pdf.enc)", message);
+            Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void WithoutAnInputFileReturnsMinusOneAndSendsNothing()
+        {
+            int exitCode = Run("-u", "anna@example.com");
+
+            Assert.Equal(-1, exitCode);
+            Assert.False(File.Exists(_outbox));
+        }
+
+        [Fact]
+        public void RepeatedRecipientOptionKeepsTheFirst()
+        {
+            string file = NewFile("notes.txt.enc");
+
+            int exitCode = Run("-u", "anna@example.com", "-i", file, "-u", "carl@example.com");
+
+            Assert.Equal(0, exitCode);
+            string message = File.ReadAllText(_outbox);
+            Assert.Contains("To: anna@example.com", message);
+            Assert.DoesNotContain("carl@example.com", message);
+            Assert.True(File.Exists(file));
+        }
+
+        private string NewFile(string name)
+        {
+            string file = Path.Combine(_folder, name);
+            File.WriteAllText(file, "encrypted content");
+            return file;
+        }
+
+        private static int Run(params string[] args)
+        {
+            MethodInfo main = Assembly.Load("Evdetec.EmailSender").EntryPoint;
+            return (int)main.Invoke(null, new object[] { args });
+        }
+    }
+}
