@@ -17,7 +17,9 @@ namespace Evdetec.ED.Main.Helpers
                 return;
             }
 
-            dispatcher.Invoke(method);
+            // The (priority, delegate) form is the Invoke(Action) call at its own priority, Send;
+            // Mono's WindowsBase has only this form, so the helper also loads there.
+            dispatcher.Invoke(DispatcherPriority.Send, method);
         }
     }
 }
