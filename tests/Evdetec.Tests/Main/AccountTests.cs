@@ -76,9 +76,13 @@ namespace Evdetec.Tests.Main
             Assert.Contains(TrayNotifications.LoginEnded, Messages.Infos);
         }
 
+        /// <summary>
+        /// The user logs out; an expired session ends the same way and tells the user so.
+        /// </summary>
         [Fact]
-        public void Logout_EndsTheSession()
+        public void Logout_AndSessionTimeout_EndTheSession()
         {
+            var accountService = ApplicationServicesProvider.Instance.Provider.AccountService;
             LogInNewUser();
             Assert.True(MainWindow.IsLogined);
 
@@ -86,8 +90,14 @@ namespace Evdetec.Tests.Main
 
             Assert.False(MainWindow.IsLogined);
             Assert.Null(User.Instance.LoginUser);
-            Assert.False(ApplicationServicesProvider.Instance.Provider.AccountService.IsLoggined());
+            Assert.False(accountService.IsLoggined());
             Assert.Contains(TrayNotifications.LogoutEnded, Messages.Infos);
+
+            string login = LogInNewUser();
+            Ui.Run(() => accountService.SessionExpired(login));
+            Assert.False(MainWindow.IsLogined);
+            Assert.False(accountService.IsLoggined());
+            Assert.Contains(TrayNotifications.SessionTimedout, Messages.Infos);
         }
 
         [Fact]
