@@ -73,6 +73,8 @@ namespace Evdetec.Tests.DAL
 
             Assert.Single(model.GetAdvertisements(1));
             Assert.NotNull(model.GetAdvertisement());
+            // Adverts left on the shared server would open an advert window after other tests' jobs.
+            Assert.True(model.DeleteAdvertisements(new[] { added[0], added[2] }));
         }
 
         [Fact]
