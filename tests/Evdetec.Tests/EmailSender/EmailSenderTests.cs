@@ -16,21 +16,6 @@ namespace Evdetec.Tests.EmailSender
         private readonly string _outbox;
         private readonly string _previousOutbox;
 
-        /// <summary>
-        /// xunit shadow-copies the assemblies, and Mono looks for the stand-in beside the loaded
-        /// Evdetec.Utils.dll, so it is copied there once.
-        /// </summary>
-        static EmailSenderTests()
-        {
-            Assembly utils = typeof(EmailWrapper).Assembly;
-            string loaded = Path.Combine(Path.GetDirectoryName(utils.Location), "libmapi32.so");
-            string built = Path.Combine(Path.GetDirectoryName(new Uri(utils.CodeBase).LocalPath), "libmapi32.so");
-            if (!File.Exists(loaded))
-            {
-                File.Copy(built, loaded);
-            }
-        }
-
         public EmailSenderTests()
         {
             _folder = Path.Combine(Path.GetTempPath(), "emailsender-" + Guid.NewGuid().ToString("N"));

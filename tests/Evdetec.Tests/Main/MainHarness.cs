@@ -445,15 +445,6 @@ namespace Evdetec.Tests.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void StartProgram()
         {
-            // xunit runs a shadow copy, and Mono looks for the efcrypt stand-in beside the loaded
-            // program.
-            Assembly program = typeof(MainWindowViewModel).Assembly;
-            string loaded = Path.Combine(Path.GetDirectoryName(program.Location), "libefcrypt.so");
-            if (!File.Exists(loaded))
-            {
-                File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(program.CodeBase).LocalPath), "libefcrypt.so"), loaded);
-            }
-
             Ui = new UiThread();
             DispatcherFactory.Instance.SetMainDispatcher(Ui.Dispatcher);
             TaskSchedulerRegistry.Default.DefaultTaskScheduler = Ui;
