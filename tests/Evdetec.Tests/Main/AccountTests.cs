@@ -72,6 +72,8 @@ namespace Evdetec.Tests.Main
             Assert.Equal(login, User.Instance.LoginUser);
             Assert.Equal(UserLicense.Free, User.Instance.License);
             Assert.True(Permission.Instance.IsSoftwareKeyEnabled);
+            // Team encryption is not Free's: the tray's group manager item stays disabled, so that
+            // job stops here for a Free account.
             Assert.False(Permission.Instance.TeamEncryptionEnabled);
             Assert.Contains(TrayNotifications.LoginEnded, Messages.Infos);
         }
