@@ -75,6 +75,8 @@ namespace Evdetec.Tests.Main
             // Team encryption is not Free's: the tray's group manager item stays disabled, so that
             // job stops here for a Free account.
             Assert.False(Permission.Instance.TeamEncryptionEnabled);
+            // Nor is the hardware key: the settings' button that registers a dongle stays disabled.
+            Assert.False(Permission.Instance.IsHardwareKeyEnabled);
             Assert.Contains(TrayNotifications.LoginEnded, Messages.Infos);
         }
 

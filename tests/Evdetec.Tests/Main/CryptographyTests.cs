@@ -7,7 +7,6 @@ using Evdetec.ED.Main.Localization.Cryptography;
 using Evdetec.ED.Main.Models;
 using Evdetec.ED.Main.Services;
 using Evdetec.ED.Main.ViewModels.Cryptography;
-using Evdetec.ED.Main.ViewModels.Preferences;
 using Evdetec.Tests.DAL;
 using Xunit;
 using static Evdetec.Tests.Main.MainHarness;
@@ -131,17 +130,14 @@ namespace Evdetec.Tests.Main
         }
 
         /// <summary>
-        /// Registration and offline encryption run until the program's own refusal: without a
-        /// dongle, and with a dongle that was never given an expiry (nothing grants one).
+        /// Offline encryption with the USB key runs until the program's own refusal: with a dongle
+        /// that was never given an expiry (nothing grants one), and without a dongle. Registering
+        /// a dongle is not Free's: the settings' button stays disabled, and the login test checks
+        /// that permission.
         /// </summary>
         [Fact]
-        public void HardwareKey_RegistrationAndOfflineEncryption_AreRefusedWithoutALicensedDongle()
+        public void HardwareKey_OfflineEncryption_IsRefusedWithoutALicensedDongle()
         {
-            LogInNewUser();
-            Visualizer.Answer<PreferencesViewModel>(vm => vm.RegisterHardwareKeyCommand.Execute(null));
-            Ui.Run(() => MainWindow.ShowSettingsCommand.Execute(null));
-            Assert.Contains(CryptographyStrings.DongleNotInsertedForRegistrationError, Messages.Errors);
-
             string dongle = Path.Combine(_folder, "dongle.txt");
             File.WriteAllLines(dongle, new[]
             {
@@ -149,11 +145,6 @@ namespace Evdetec.Tests.Main
                 "key=00112233445566778899AABBCCDDEEFF", "memory0=0000002A"
             });
             Environment.SetEnvironmentVariable("EFCRYPT_DONGLE", dongle);
-            Ui.Run(() => Visualizer.Last<PreferencesViewModel>().RegisterHardwareKeyCommand.Execute(null));
-            Assert.Contains(CryptographyStrings.DongleNotAddedToDbError, Messages.Errors);
-            Ui.Run(() => Visualizer.Last<PreferencesViewModel>().Close());
-
-            Ui.Run(() => MainWindow.LogoutCommand.Execute(null));
             string file = NewFile("offline.txt");
             Ui.Run(() => MainWindow.ParseArgs(new[] { "enc", file }));
             Assert.Contains(CryptographyStrings.DongleNotInitializedError, Messages.Errors);
