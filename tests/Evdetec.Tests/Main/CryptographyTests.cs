@@ -138,6 +138,9 @@ namespace Evdetec.Tests.Main
         [Fact]
         public void HardwareKey_OfflineEncryption_IsRefusedWithoutALicensedDongle()
         {
+            // The user's settings (the default key type) are those of the last login.
+            LogInNewUser();
+            Ui.Run(() => MainWindow.LogoutCommand.Execute(null));
             string dongle = Path.Combine(_folder, "dongle.txt");
             File.WriteAllLines(dongle, new[]
             {
