@@ -28,7 +28,6 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         private RelayCommand _browseCommand;
         private RelayCommand _cancelCommand;
         private RelayCommand _decryptCommand;
-        private bool _deleteEncryptedFile;
         private string _fileName;
         private bool _isOpenAfterDecryption;
         private string _targetFolder;
@@ -55,23 +54,6 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         public ChildWindowSetting ChildWindowSetting { get; private set; }
 
         public RelayCommand DecryptCommand => _decryptCommand ?? (_decryptCommand = new RelayCommand(ExecuteDecryptCommand));
-
-        /// <summary>
-        /// Deletes the encrypted file after decryption when no one else shares it.
-        /// </summary>
-        public bool DeleteEncryptedFile
-        {
-            get { return _deleteEncryptedFile; }
-            set
-            {
-                if (_deleteEncryptedFile == value)
-                {
-                    return;
-                }
-                _deleteEncryptedFile = value;
-                RaisePropertyChanged(nameof(DeleteEncryptedFile));
-            }
-        }
 
         public string FileName
         {
@@ -151,7 +133,7 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
 
             Close();
             var manager = new DecryptionManager(_inputFilePath, IsOpenAfterDecryption, DecryptionState.OnlyDecrypt);
-            manager.DecryptAsync(Path.Combine(TargetFolder, FileName), DeleteEncryptedFile);
+            manager.DecryptAsync(Path.Combine(TargetFolder, FileName));
         }
     }
 }
