@@ -175,14 +175,12 @@ namespace Evdetec.Tests.Main
     }
 
     /// <summary>
-    /// Records every message and answers each question as the user would: with Ok or Yes unless told otherwise.
+    /// Records every message and answers each question as the user would: with Ok or Yes.
     /// </summary>
     public sealed class RecordingMessageBox : IMessageBoxService
     {
         private readonly List<string> _errors = new List<string>();
         private readonly List<string> _infos = new List<string>();
-
-        public CustomDialogResults Answer { get; set; } = CustomDialogResults.Ok;
 
         public string[] Errors
         {
@@ -201,7 +199,6 @@ namespace Evdetec.Tests.Main
         {
             lock (_errors) _errors.Clear();
             lock (_infos) _infos.Clear();
-            Answer = CustomDialogResults.Ok;
         }
 
         public void ShowError(string message)
@@ -222,13 +219,13 @@ namespace Evdetec.Tests.Main
         public CustomDialogResults ShowOkCancel(string message, CustomDialogIcons icon)
         {
             ShowInformation(message);
-            return Answer == CustomDialogResults.Yes ? CustomDialogResults.Ok : Answer;
+            return CustomDialogResults.Ok;
         }
 
         public CustomDialogResults ShowYesNo(string message, CustomDialogIcons icon)
         {
             ShowInformation(message);
-            return Answer == CustomDialogResults.Ok ? CustomDialogResults.Yes : Answer;
+            return CustomDialogResults.Yes;
         }
 
         public CustomDialogResults ShowYesNoCancel(string message, CustomDialogIcons icon)
@@ -281,8 +278,8 @@ namespace Evdetec.Tests.Main
         }
 
         /// <summary>
-        /// Show, ShowGroupManager and ShowDialog open the view model's window; the pickers return
-        /// SelectedFolder (or cancel without it).
+        /// Show and ShowDialog open the view model's window; the folder picker returns
+        /// SelectedFolder (or cancels without it).
         /// </summary>
         public override IMessage Invoke(IMessage message)
         {
@@ -302,9 +299,6 @@ namespace Evdetec.Tests.Main
                 case "ShowSelectFolderDialog":
                     args[1] = SelectedFolder;
                     result = SelectedFolder != null;
-                    break;
-                case "ShowSaveFileDialog":
-                    result = false;
                     break;
                 default:
                     Open(args[0]);
