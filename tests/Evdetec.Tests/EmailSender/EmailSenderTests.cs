@@ -1,15 +1,25 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Evdetec.Utils.MAPI;
 using Xunit;
 
 namespace Evdetec.Tests.EmailSender
 {
     /// <summary>
+    /// Tests that change process-wide state (environment variables, the default UI culture) run
+    /// alone, after the parallel ones, so the Main tests never see their values.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class ProcessStateCollection
+    {
+        public const string Name = "Process state";
+    }
+
+    /// <summary>
     /// Runs Evdetec.EmailSender's Main in-process; the Simple MAPI stand-in (libmapi32.so beside the
     /// test assembly) writes each message it is handed to the file named by MAPI_OUTBOX.
     /// </summary>
+    [Collection(ProcessStateCollection.Name)]
     public class EmailSenderTests : IDisposable
     {
         private readonly string _folder;

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Threading;
+using Evdetec.Tests.EmailSender;
 using Evdetec.Utils;
 using Microsoft.Win32;
 using Xunit;
@@ -11,6 +12,7 @@ namespace Evdetec.Tests.Utils
     /// The program starts by setting the UI culture from the registry. Mono's registry emulation
     /// keeps its HOME from process start, so the test uses a key of its own and removes it.
     /// </summary>
+    [Collection(ProcessStateCollection.Name)]
     public class LanguageSelectorTests
     {
         [Fact]
