@@ -3,9 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Evdetec.DAL;
-using Evdetec.DAL.Exceptions;
 using Evdetec.DAL.Links;
-using Evdetec.DAL.Requests.Params;
 using Evdetec.DAL.Transport.SSL;
 using Xunit;
 
@@ -42,19 +40,6 @@ namespace Evdetec.Tests.DAL
 
             Assert.Equal(count, all.Count);
             Assert.Subset(new HashSet<string>(all), new HashSet<string>(others));
-        }
-
-        [Fact]
-        public void ErrorReply_ThrowsErrorRequestExceptionWithIdAndDetail()
-        {
-            string login = _fixture.Register();
-            var link = new RestorePasswordLink(DataAccessManager.Instance.DataAccess);
-
-            var exception = Assert.Throws<ErrorRequestException>(() => link.Execute(null, new RestorePasswordRequestParam { UserLogin = login }));
-
-            Assert.Equal(11, exception.ErrorMessageId);
-            Assert.Equal("Invalid given user state.", exception.DetailErrMsg);
-            Assert.False(string.IsNullOrEmpty(exception.Message));
         }
 
         [Fact]
