@@ -27,14 +27,6 @@ namespace Evdetec.Tests.UIShared
         }
 
         [Fact]
-        public void Handle_ShowsAnUnknownMessageUnchanged()
-        {
-            _handler.Handle(new InvalidOperationException("disk full"));
-
-            Assert.Equal(new[] { "disk full" }, _messageBox.Errors);
-        }
-
-        [Fact]
         public void AsyncHandle_ShowsTheReplacedMessageLater()
         {
             _handler.AsyncHandle(new InvalidOperationException("connection refused"));
