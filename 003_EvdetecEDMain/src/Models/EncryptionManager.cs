@@ -158,8 +158,7 @@ namespace Evdetec.ED.Main.Models
                     SaveToFolder = folderPath,
                     Users = _sharedUsers,
                     Groups = _sharedGroups,
-                    ShareTimeLimit = shareLimitTime,
-                    KeepOriginalFile = File.Exists(_inputFileName)
+                    ShareTimeLimit = shareLimitTime
                 };
                 work.End();
                 return true;

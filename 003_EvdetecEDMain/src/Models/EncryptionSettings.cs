@@ -36,7 +36,5 @@ namespace Evdetec.ED.Main.Models
         /// Last day the recipients may decrypt the file; null without a limit.
         /// </summary>
         public DateTime? ShareTimeLimit { get; set; }
-
-        public bool KeepOriginalFile { get; set; }
     }
 }
