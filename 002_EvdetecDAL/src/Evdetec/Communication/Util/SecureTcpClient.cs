@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
-using System.Threading.Tasks;
+using System.Threading;
 using Evdetec.DAL.Transport.SSL;
 
 namespace Evdetec.Communication.Util
@@ -40,7 +40,9 @@ namespace Evdetec.Communication.Util
             {
                 _client = client;
             }
-            Task.Run(() => Connect(client, remoteHostName, remoteEndPoint));
+            // A thread of its own: callers often wait for the result on a pool thread, and a
+            // pool task queued behind them could miss SSLTransport's 10 s wait.
+            new Thread(() => Connect(client, remoteHostName, remoteEndPoint)) { IsBackground = true }.Start();
         }
 
         public void Close()
