@@ -16,8 +16,10 @@
  *   key=00112233445566778899AABBCCDDEEFF           16-byte AES key, hex
  *   memory0=00000000                               memory cell 0, hex
  * and the description block that setdongledesc saves (absent = never written):
- *   desc_time, desc_last_used (ticks, decimal), desc_memory (hex), desc_major, desc_minor,
+ *   desc_last_used (ticks, decimal), desc_memory (hex), desc_major, desc_minor,
  *   desc_state (decimal), desc_master, desc_salt (16 bytes hex), desc_text (UTF-16 units, hex).
+ * The block's expiry (Time) is neither saved nor read: it is the licence, which this simulated
+ * key never carries, so it always reads as 0 ("never registered").
  * No variable or no readable file: no dongle is plugged.
  */
 #include <stdint.h>
@@ -331,8 +333,6 @@ static int load_dongle(Dongle *d) {
       have_key = bytes_from_hex(v, d->key, 16) == 0;
     } else if (strcmp(line, "memory0") == 0) {
       d->memory0 = (uint32_t) strtoul(v, NULL, 16);
-    } else if (strcmp(line, "desc_time") == 0) {
-      d->desc.Time = strtoll(v, NULL, 10);
     } else if (strcmp(line, "desc_last_used") == 0) {
       d->desc.LastUsedTime = strtoll(v, NULL, 10);
     } else if (strcmp(line, "desc_memory") == 0) {
@@ -378,8 +378,7 @@ static int save_dongle(const Dongle *d) {
           d->id.DeveloperId, d->id.ProductId, d->id.SerialHi, d->id.SerialLo);
   put_hex(f, "key", d->key, 16);
   fprintf(f, "memory0=%08X\n", d->memory0);
-  fprintf(f, "desc_time=%lld\ndesc_last_used=%lld\ndesc_memory=%08X\n",
-          (long long) d->desc.Time, (long long) d->desc.LastUsedTime, d->desc.MemoryValue);
+  fprintf(f, "desc_last_used=%lld\ndesc_memory=%08X\n", (long long) d->desc.LastUsedTime, d->desc.MemoryValue);
   fprintf(f, "desc_major=%u\ndesc_minor=%u\ndesc_state=%u\n",
           d->desc.MajorVersion, d->desc.MinorVersion, d->desc.State);
   put_hex(f, "desc_master", d->desc.MasterDigital, 16);
