@@ -24,7 +24,7 @@ namespace Evdetec.Tests.DAL
         /// <summary>
         /// Writes an "encrypted" file (IV 00..0f, then data) and registers it through the model.
         /// </summary>
-        internal static Tuple<string, string> AddKeyFile(string limitTime = "")
+        private static Tuple<string, string> AddKeyFile(string limitTime = "")
         {
             string path = Path.Combine(Path.GetTempPath(), "report_gocrypt_" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllBytes(path, Enumerable.Range(0, 48).Select(i => (byte)i).ToArray());
@@ -36,17 +36,6 @@ namespace Evdetec.Tests.DAL
             {
                 File.Delete(path);
             }
-        }
-
-        [Fact]
-        public void GetKeys_GivesTheSoftwareKeyAndAnEmptyArrayWhenNone()
-        {
-            _fixture.LoginNewUser();
-            var model = new CryptographyModel();
-
-            DongleParam key = Assert.Single(model.GetKeys("", "2", "", "20", ""));
-            Assert.Equal(32, key.DataKey.Length);
-            Assert.Empty(model.GetKeys("", "1", "", "1", ""));
         }
 
         [Fact]

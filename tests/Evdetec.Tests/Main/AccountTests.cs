@@ -72,8 +72,7 @@ namespace Evdetec.Tests.Main
             Assert.Equal(login, User.Instance.LoginUser);
             Assert.Equal(UserLicense.Free, User.Instance.License);
             Assert.True(Permission.Instance.IsSoftwareKeyEnabled);
-            // Team encryption is not Free's: the tray's group manager item stays disabled, so that
-            // job stops here for a Free account.
+            // Team encryption is not Free's: the tray's group manager item stays disabled.
             Assert.False(Permission.Instance.TeamEncryptionEnabled);
             // Nor is the hardware key: the settings' button that registers a dongle stays disabled.
             Assert.False(Permission.Instance.IsHardwareKeyEnabled);

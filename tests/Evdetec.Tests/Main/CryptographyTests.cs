@@ -7,6 +7,7 @@ using Evdetec.ED.Main.Localization.Cryptography;
 using Evdetec.ED.Main.Models;
 using Evdetec.ED.Main.Services;
 using Evdetec.ED.Main.ViewModels.Cryptography;
+using Evdetec.ED.Main.ViewModels.Preferences;
 using Evdetec.Tests.DAL;
 using Xunit;
 using static Evdetec.Tests.Main.MainHarness;
@@ -130,17 +131,18 @@ namespace Evdetec.Tests.Main
         }
 
         /// <summary>
-        /// Offline encryption with the USB key runs until the program's own refusal: with a dongle
-        /// that was never given an expiry (nothing grants one), and without a dongle. Registering
-        /// a dongle is not Free's: the settings' button stays disabled, and the login test checks
-        /// that permission.
+        /// Registration and offline encryption run until the refusal: without a dongle, and with a
+        /// dongle the server holds no record of and that was never given an expiry (nothing grants one).
         /// </summary>
         [Fact]
-        public void HardwareKey_OfflineEncryption_IsRefusedWithoutALicensedDongle()
+        public void HardwareKey_RegistrationAndOfflineEncryption_AreRefusedWithoutALicensedDongle()
         {
-            // The user's settings (the default key type) are those of the last login.
+            // Begins behind the settings' register button, which a Free account sees disabled.
             LogInNewUser();
-            Ui.Run(() => MainWindow.LogoutCommand.Execute(null));
+            Visualizer.Answer<PreferencesViewModel>(vm => vm.RegisterHardwareKeyCommand.Execute(null));
+            Ui.Run(() => MainWindow.ShowSettingsCommand.Execute(null));
+            Assert.Contains(CryptographyStrings.DongleNotInsertedForRegistrationError, Messages.Errors);
+
             string dongle = Path.Combine(_folder, "dongle.txt");
             File.WriteAllLines(dongle, new[]
             {
@@ -148,6 +150,12 @@ namespace Evdetec.Tests.Main
                 "key=00112233445566778899AABBCCDDEEFF", "memory0=0000002A"
             });
             Environment.SetEnvironmentVariable("EFCRYPT_DONGLE", dongle);
+            Ui.Run(() => Visualizer.Last<PreferencesViewModel>().RegisterHardwareKeyCommand.Execute(null));
+            Assert.Contains(CryptographyStrings.DongleNotAddedToDbError, Messages.Errors);
+            Ui.Run(() => Visualizer.Last<PreferencesViewModel>().Close());
+
+            // The user's settings (the default key type) are those of the last login.
+            Ui.Run(() => MainWindow.LogoutCommand.Execute(null));
             string file = NewFile("offline.txt");
             Ui.Run(() => MainWindow.ParseArgs(new[] { "enc", file }));
             Assert.Contains(CryptographyStrings.DongleNotInitializedError, Messages.Errors);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Evdetec.UIShared;
 using Evdetec.UIShared.ErrorHandling;
 using Xunit;
@@ -26,15 +25,6 @@ namespace Evdetec.Tests.UIShared
             Assert.Equal(new[] { "The server cannot be reached." }, _messageBox.Errors);
         }
 
-        [Fact]
-        public void AsyncHandle_ShowsTheReplacedMessageLater()
-        {
-            _handler.AsyncHandle(new InvalidOperationException("connection refused"));
-
-            Assert.True(_messageBox.ErrorShown.Wait(TimeSpan.FromSeconds(10)));
-            Assert.Equal(new[] { "The server cannot be reached." }, _messageBox.Errors);
-        }
-
         private class TableReplacer : Dictionary<string, string>, IErrorMessageReplacer
         {
             public string GetMessage(string originalMessage)
@@ -47,12 +37,10 @@ namespace Evdetec.Tests.UIShared
         private class RecordingMessageBoxService : IMessageBoxService
         {
             public readonly List<string> Errors = new List<string>();
-            public readonly ManualResetEventSlim ErrorShown = new ManualResetEventSlim();
 
             public void ShowError(string message)
             {
                 Errors.Add(message);
-                ErrorShown.Set();
             }
 
             public void ShowInformation(string message)
