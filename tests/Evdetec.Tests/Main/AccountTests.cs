@@ -41,18 +41,17 @@ namespace Evdetec.Tests.Main
             registration.ConfirmPassword = Secure("Pass-1");
             registration.SelectedRegion = "4";
             Ui.Run(() => registration.RegisterCommand.Execute(null));
-            Assert.Equal(RegisterStep.Validation, container.CurrentStep);
             Assert.Contains(RegisterStrings.EmailHasBeenSent, Messages.Infos);
 
-            var validation = (ValidationStepViewModel)container.CurrentViewModel;
+            var validation = Assert.IsType<ValidationStepViewModel>(container.CurrentViewModel);
             validation.Code = "wrong";
             Ui.Run(() => validation.ConfirmCommand.Execute(null));
             Assert.Contains(LoginStrings.InvalidCustomerID, Messages.Errors);
-            Assert.Equal(RegisterStep.Validation, container.CurrentStep);
+            Assert.Same(validation, container.CurrentViewModel);
 
             validation.Code = Fixture.Server.GetMailedText(login);
             Ui.Run(() => validation.ConfirmCommand.Execute(null));
-            Assert.Equal(RegisterStep.Finish, container.CurrentStep);
+            var finish = Assert.IsType<FinishStepViewModel>(container.CurrentViewModel);
 
             // The finish step closes the registration and opens the login in the same window slot.
             Visualizer.Answer<LoginViewModel>(vm =>
@@ -64,7 +63,7 @@ namespace Evdetec.Tests.Main
                 vm.Password = Secure("Pass-1");
                 vm.LoginCommand.Execute(null);
             });
-            Ui.Run(() => ((FinishStepViewModel)container.CurrentViewModel).LoginCommand.Execute(null));
+            Ui.Run(() => finish.LoginCommand.Execute(null));
 
             Assert.True(container.ChildWindowSetting.IsClosed);
             Assert.True(Visualizer.Last<LoginViewModel>().ChildWindowSetting.IsClosed);

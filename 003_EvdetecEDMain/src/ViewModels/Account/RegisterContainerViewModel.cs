@@ -12,7 +12,6 @@ namespace Evdetec.ED.Main.ViewModels.Account {
    /// </summary>
    public class RegisterContainerViewModel : ViewModelBase, IChildViewModel {
       private readonly IViewModelService _viewModelService;
-      private RegisterStep _currentStep;
       private ViewModelBase _currentViewModel;
 
       public RegisterContainerViewModel(ChildWindowSetting setting) {
@@ -24,22 +23,14 @@ namespace Evdetec.ED.Main.ViewModels.Account {
          _viewModelService = ApplicationServicesProvider.Instance.Provider.ViewModelService;
 
          Messenger.Default.Register<RegistrationStepViewModel>(this, Constant.RegisterStepCompleted, OnRegisterStepCompleted);
-         Messenger.Default.Register<ValidationStepViewModel>(this, Constant.ValidationStepCompleted, step => MoveTo(RegisterStep.Finish, new FinishStepViewModel()));
-         Messenger.Default.Register<ValidationStepViewModel>(this, Constant.ValidationStepFailed, step => MoveTo(RegisterStep.Registration, new RegistrationStepViewModel()));
+         Messenger.Default.Register<ValidationStepViewModel>(this, Constant.ValidationStepCompleted, step => CurrentViewModel = new FinishStepViewModel());
+         Messenger.Default.Register<ValidationStepViewModel>(this, Constant.ValidationStepFailed, step => CurrentViewModel = new RegistrationStepViewModel());
          Messenger.Default.Register<FinishStepViewModel>(this, Constant.FinishStepCompleted, OnFinishStepCompleted);
 
-         MoveTo(RegisterStep.Registration, new RegistrationStepViewModel());
+         CurrentViewModel = new RegistrationStepViewModel();
       }
 
       public ChildWindowSetting ChildWindowSetting { get; private set; }
-
-      public RegisterStep CurrentStep {
-         get { return _currentStep; }
-         private set {
-            _currentStep = value;
-            RaisePropertyChanged(nameof(CurrentStep));
-         }
-      }
 
       /// <summary>
       /// The view model of the current step; the view shows it through its data template.
@@ -62,11 +53,6 @@ namespace Evdetec.ED.Main.ViewModels.Account {
          ChildWindowSetting.Close(this);
       }
 
-      private void MoveTo(RegisterStep step, ViewModelBase viewModel) {
-         CurrentViewModel = viewModel;
-         CurrentStep = step;
-      }
-
       /// <summary>
       /// The login window shares this window's slot, so it opens only after this one is closed.
       /// </summary>
@@ -78,7 +64,7 @@ namespace Evdetec.ED.Main.ViewModels.Account {
       }
 
       private void OnRegisterStepCompleted(RegistrationStepViewModel step) {
-         MoveTo(RegisterStep.Validation, new ValidationStepViewModel(step.User, step.Password));
+         CurrentViewModel = new ValidationStepViewModel(step.User, step.Password);
       }
    }
 }
