@@ -34,7 +34,7 @@
 /*
  * Mirrors CryptContext (AESImport.cs): six one-byte flags, int, three 16-byte arrays, four
  * strings. Mono on Linux marshals the LPTStr fields as UTF-8 (TCHAR is char there); the string
- * arguments of keyfromhex/ivfromhex stay UTF-16 (CharSet.Unicode).
+ * argument of keyfromhex stays UTF-16 (CharSet.Unicode).
  */
 typedef struct {
   uint8_t IsProceed;
@@ -175,14 +175,6 @@ EXPORT int keyfromhex(CryptContext *ctx, const uint16_t *hex) {
   }
   ctx->KeySize = 16;
   ctx->IsKeySpecified = 1;
-  return 0;
-}
-
-EXPORT int ivfromhex(CryptContext *ctx, const uint16_t *hex) {
-  if (ctx == NULL || bytes_from_hex16(hex, ctx->AesIV, 16) != 0) {
-    return E_ARG;
-  }
-  ctx->IsIVSpecified = 1;
   return 0;
 }
 
