@@ -35,9 +35,8 @@ namespace Evdetec.Server
 
         private static readonly Dictionary<string, string> _featureNames = new Dictionary<string, string>
         {
-            { "1", "Software key" }, { "2", "Hardware key" }, { "3", "Software and hardware key" }, { "4", "Encrypt file" },
-            { "5", "Keep original file" }, { "6", "Google Drive" }, { "7", "Dropbox" }, { "8", "Show advertisement" },
-            { "9", "Share with users" }, { "10", "Team encryption" }, { "11", "Time-limited encryption" }, { "17", "Share with many users" }
+            { "1", "Software key" }, { "4", "Encrypt file" }, { "5", "Keep original file" }, { "6", "Google Drive" },
+            { "7", "Dropbox" }, { "8", "Show advertisement" }, { "9", "Share with users" }
         };
 
         /// <summary>
@@ -45,9 +44,7 @@ namespace Evdetec.Server
         /// </summary>
         private static readonly Dictionary<string, string[]> _catalogue = new Dictionary<string, string[]>
         {
-            { FreeLicense, new[] { "1", "4", "5", "6", "7", "8", "9" } },
-            { "2", new[] { "1", "2", "3", "4", "5", "6", "7", "9", "10", "11", "17" } },
-            { "3", new[] { "1", "2", "3", "4", "5", "6", "7", "9", "10", "11", "17" } }
+            { FreeLicense, new[] { "1", "4", "5", "6", "7", "8", "9" } }
         };
 
         #endregion
@@ -78,7 +75,7 @@ namespace Evdetec.Server
 
         private class KeyFile
         {
-            public string Id, OwnerId, Name, OriginalName, InitVector, TtlEncrypt, KeyTypeId, SharingTypeId, DataKey, GuidTail;
+            public string OwnerId, Name, OriginalName, InitVector, TtlEncrypt, KeyTypeId, SharingTypeId, DataKey;
             public readonly HashSet<string> Users = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             public readonly HashSet<Unit> Units = new HashSet<Unit>();
         }
@@ -139,13 +136,7 @@ namespace Evdetec.Server
 
         private ResponseParam GetServiceInfo(RequestParam p, Call call)
         {
-            var assembly = typeof(StandInServer).Assembly;
-            return new ResponseParam
-                   {
-                       Date = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
-                       Version = assembly.GetName().Version.ToString(),
-                       BuildDate = System.IO.File.GetLastWriteTimeUtc(assembly.Location).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
-                   };
+            return new ResponseParam { Date = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) };
         }
 
         private ResponseParam Register(RegisterRequestParam p, Call call)
@@ -353,14 +344,7 @@ namespace Evdetec.Server
 
         private ResponseParam GetKey(GetKeyRequestParam p, Call call)
         {
-            var owners = (p.Users ?? new UserParam[0])
-                .Select(u => Empty(u.UserId) ? FindAccount(u.UserLogin) : _accounts.FirstOrDefault(a => a.Data.UserId == u.UserId))
-                .Where(a => a != null).Select(a => a.Data.UserId).ToList();
-            if (owners.Count == 0)
-            {
-                owners.Add(call.User.Data.UserId);
-            }
-            IEnumerable<DongleParam> keys = _keys.Where(k => owners.Contains(k.UserId)
+            IEnumerable<DongleParam> keys = _keys.Where(k => k.UserId == call.User.Data.UserId
                                                              && (Empty(p.Id) || k.KeyId == p.Id)
                                                              && (Empty(p.TypeId) || k.KeyTypeId == p.TypeId)
                                                              && (Empty(p.MemoryValue) || k.MemoryValue == p.MemoryValue));
@@ -416,17 +400,16 @@ namespace Evdetec.Server
                 throw new ServerException(3, "Can't find mandatory FILE parameter.");
             }
 
-            var result = new ResponseParam { FilesharingTypeId = p.FilesharingTypeId };
+            var result = new ResponseParam();
             var files = new List<FileParam>();
             foreach (FileCredentialsParam entry in p.Files)
             {
                 var file = new KeyFile
                            {
-                               Id = NewId(), OwnerId = call.User.Data.UserId, OriginalName = entry.OriginalFileName, InitVector = entry.InitVector,
+                               OwnerId = call.User.Data.UserId, OriginalName = entry.OriginalFileName, InitVector = entry.InitVector,
                                TtlEncrypt = entry.ShareLimitTime, KeyTypeId = keyType, DataKey = key.DataKey,
-                               SharingTypeId = Empty(p.FilesharingTypeId) ? "1" : p.FilesharingTypeId, GuidTail = Guid.NewGuid().ToString("N").Substring(0, 8)
+                               SharingTypeId = Empty(p.FilesharingTypeId) ? "1" : p.FilesharingTypeId, Name = entry.EncryptedFileName
                            };
-                file.Name = Empty(entry.EncryptedFileName) ? BuildFileName(entry.OriginalFileName, entry.ShareLimitTime, file.GuidTail) : entry.EncryptedFileName;
                 KeyFile old = FindFile(file.Name);
                 if (old != null && old.OwnerId != file.OwnerId)
                 {
@@ -440,20 +423,9 @@ namespace Evdetec.Server
                               NewFileName = file.Name, OriginalFileName = file.OriginalName, DataKey = file.DataKey, InitVector = file.InitVector,
                               KeyTypeId = file.KeyTypeId, ShareLimitTime = file.TtlEncrypt, ItemResult = "1"
                           });
-                result.FileId = result.FileId ?? file.Id;
-                result.GuidTail = result.GuidTail ?? file.GuidTail;
-                result.OriginalFileName = result.OriginalFileName ?? file.OriginalName;
             }
             result.Files = files.ToArray();
             return result;
-        }
-
-        private static string BuildFileName(string original, string ttl, string guidTail)
-        {
-            original = original ?? "file";
-            string ext = System.IO.Path.GetExtension(original);
-            string name = System.IO.Path.GetFileNameWithoutExtension(original);
-            return name + "_gocrypt" + (Empty(ttl) ? "" : "_" + ttl) + "_" + guidTail + ext;
         }
 
         /// <summary>
