@@ -76,43 +76,92 @@ namespace Evdetec.ED.Main.ViewModels.Preferences
         public DestinationFolder DefaultDestinationFolder
         {
             get { return _defaultDestinationFolder; }
-            set { Set(nameof(DefaultDestinationFolder), ref _defaultDestinationFolder, value); }
+            set
+            {
+                if (_defaultDestinationFolder == value)
+                    return;
+
+                _defaultDestinationFolder = value;
+                RaisePropertyChanged("DefaultDestinationFolder");
+            }
         }
 
         public KeyType DefaultEncryptionKey
         {
             get { return _defaultEncryptionKey; }
-            set { Set(nameof(DefaultEncryptionKey), ref _defaultEncryptionKey, value); }
+            set
+            {
+                if (_defaultEncryptionKey == value)
+                    return;
+
+                _defaultEncryptionKey = value;
+                RaisePropertyChanged("DefaultEncryptionKey");
+            }
         }
 
         public SharedTarget DefaultSharedTarget
         {
             get { return _defaultSharedTarget; }
-            set { Set(nameof(DefaultSharedTarget), ref _defaultSharedTarget, value); }
+            set
+            {
+                if (_defaultSharedTarget == value)
+                    return;
+
+                _defaultSharedTarget = value;
+                RaisePropertyChanged("DefaultSharedTarget");
+            }
         }
 
         public string DropboxFolder
         {
             get { return _dropboxFolder; }
-            set { Set(nameof(DropboxFolder), ref _dropboxFolder, value); }
+            set
+            {
+                if (_dropboxFolder == value)
+                    return;
+
+                _dropboxFolder = value;
+                RaisePropertyChanged("DropboxFolder");
+            }
         }
 
         public string GDriveFolder
         {
             get { return _gDriveFolder; }
-            set { Set(nameof(GDriveFolder), ref _gDriveFolder, value); }
+            set
+            {
+                if (_gDriveFolder == value)
+                    return;
+
+                _gDriveFolder = value;
+                RaisePropertyChanged("GDriveFolder");
+            }
         }
 
         public bool IsShowFinishEncryption
         {
             get { return _isShowFinishEncryption; }
-            set { Set(nameof(IsShowFinishEncryption), ref _isShowFinishEncryption, value); }
+            set
+            {
+                if (_isShowFinishEncryption == value)
+                    return;
+
+                _isShowFinishEncryption = value;
+                RaisePropertyChanged("IsShowFinishEncryption");
+            }
         }
 
         public bool KeepOriginalFile
         {
             get { return _keepOriginalFile; }
-            set { Set(nameof(KeepOriginalFile), ref _keepOriginalFile, value); }
+            set
+            {
+                if (_keepOriginalFile == value)
+                    return;
+
+                _keepOriginalFile = value;
+                RaisePropertyChanged("KeepOriginalFile");
+            }
         }
 
         /// <summary>
@@ -142,7 +191,14 @@ namespace Evdetec.ED.Main.ViewModels.Preferences
         public string LocalFolder
         {
             get { return _localFolder; }
-            set { Set(nameof(LocalFolder), ref _localFolder, value); }
+            set
+            {
+                if (_localFolder == value)
+                    return;
+
+                _localFolder = value;
+                RaisePropertyChanged("LocalFolder");
+            }
         }
 
         public ObservableCollection<string> SharedGroups { get; private set; }
@@ -155,7 +211,14 @@ namespace Evdetec.ED.Main.ViewModels.Preferences
         public DateTime? TimeShareLimit
         {
             get { return _timeShareLimit; }
-            set { Set(nameof(TimeShareLimit), ref _timeShareLimit, value); }
+            set
+            {
+                if (_timeShareLimit == value)
+                    return;
+
+                _timeShareLimit = value;
+                RaisePropertyChanged("TimeShareLimit");
+            }
         }
 
         #endregion
