@@ -495,7 +495,12 @@ namespace Evdetec.ED.Main.Models
                 File.Move(sourceFileName, targetFileName);
                 return true;
             }
-            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
+            catch (IOException)
+            {
+                _messageBoxService.ShowError(CryptographyStrings.CannotCopyFileError);
+                return false;
+            }
+            catch (UnauthorizedAccessException)
             {
                 _messageBoxService.ShowError(CryptographyStrings.CannotCopyFileError);
                 return false;

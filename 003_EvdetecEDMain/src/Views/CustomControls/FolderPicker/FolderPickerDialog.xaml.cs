@@ -175,7 +175,12 @@ namespace Evdetec.ED.Main.Views.CustomControls.FolderPicker
             {
                 Directory.CreateDirectory(path);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException)
+            {
+                _messageBoxService.ShowError(TrayStrings.NewFolderCannotBeCreated);
+                return;
+            }
+            catch (UnauthorizedAccessException)
             {
                 _messageBoxService.ShowError(TrayStrings.NewFolderCannotBeCreated);
                 return;
@@ -208,7 +213,12 @@ namespace Evdetec.ED.Main.Views.CustomControls.FolderPicker
             {
                 Directory.Move((string)item.Tag, path);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException)
+            {
+                _messageBoxService.ShowError(TrayStrings.FolderNameIsInvalid);
+                return;
+            }
+            catch (UnauthorizedAccessException)
             {
                 _messageBoxService.ShowError(TrayStrings.FolderNameIsInvalid);
                 return;
@@ -246,7 +256,12 @@ namespace Evdetec.ED.Main.Views.CustomControls.FolderPicker
             {
                 Directory.Delete((string)item.Tag, false);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException)
+            {
+                _messageBoxService.ShowError(TrayStrings.SelectedFolderCannotBeDeleted);
+                return;
+            }
+            catch (UnauthorizedAccessException)
             {
                 _messageBoxService.ShowError(TrayStrings.SelectedFolderCannotBeDeleted);
                 return;
