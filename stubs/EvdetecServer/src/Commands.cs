@@ -75,7 +75,7 @@ namespace Evdetec.Server
 
         private class KeyFile
         {
-            public string OwnerId, Name, OriginalName, InitVector, TtlEncrypt, KeyTypeId, SharingTypeId, DataKey;
+            public string OwnerId, Name, OriginalName, InitVector, TtlEncrypt, KeyTypeId, DataKey;
             public readonly HashSet<string> Users = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             public readonly HashSet<Unit> Units = new HashSet<Unit>();
         }
@@ -170,7 +170,7 @@ namespace Evdetec.Server
                           UserId = account.Data.UserId, UserLogin = account.Data.UserLogin
                       });
             Mail(p.User, "registration code", account.Code);
-            return new ResponseParam { UserId = account.Data.UserId, Login = p.User, RegTime = account.Data.RegTime, State = StateUnconfirmed };
+            return new ResponseParam();
         }
 
         private ResponseParam RegisterConfirm(RegisterConfirmRequestParam p, Call call)
@@ -198,8 +198,7 @@ namespace Evdetec.Server
             }
             call.SessionId = RandomHex(16);
             _sessions[call.SessionId] = new Session { User = account, LastUse = DateTime.UtcNow };
-            UserParam u = account.Data;
-            return new ResponseParam { UserId = u.UserId, Login = u.UserLogin, RoleId = u.UserRoleId, State = u.UserStateId, LicenseTypeId = u.LicenseTypeId };
+            return new ResponseParam { UserId = account.Data.UserId };
         }
 
         private ResponseParam Logout(RequestParam p, Call call)
@@ -217,7 +216,7 @@ namespace Evdetec.Server
             Session session;
             string state = call.SessionId == null || !_sessions.TryGetValue(call.SessionId, out session)
                                ? "Invalid"
-                               : DateTime.UtcNow - session.LastUse > SessionTimeout ? "Expired" : "Active";
+                               : DateTime.UtcNow - session.LastUse > _sessionTimeout ? "Expired" : "Active";
             return new ResponseParam { SessionState = state };
         }
 
@@ -231,7 +230,7 @@ namespace Evdetec.Server
             {
                 throw new ServerException(1, "Invalid session.");
             }
-            if (DateTime.UtcNow - session.LastUse > SessionTimeout)
+            if (DateTime.UtcNow - session.LastUse > _sessionTimeout)
             {
                 throw new ServerException(1, "Session expired.");
             }
@@ -339,7 +338,7 @@ namespace Evdetec.Server
                           UserId = owner.Data.UserId, UserLogin = owner.Data.UserLogin
                       };
             _keys.Add(key);
-            return new ResponseParam { KeyId = key.KeyId };
+            return new ResponseParam();
         }
 
         private ResponseParam GetKey(GetKeyRequestParam p, Call call)
@@ -407,8 +406,7 @@ namespace Evdetec.Server
                 var file = new KeyFile
                            {
                                OwnerId = call.User.Data.UserId, OriginalName = entry.OriginalFileName, InitVector = entry.InitVector,
-                               TtlEncrypt = entry.ShareLimitTime, KeyTypeId = keyType, DataKey = key.DataKey,
-                               SharingTypeId = Empty(p.FilesharingTypeId) ? "1" : p.FilesharingTypeId, Name = entry.EncryptedFileName
+                               TtlEncrypt = entry.ShareLimitTime, KeyTypeId = keyType, DataKey = key.DataKey, Name = entry.EncryptedFileName
                            };
                 KeyFile old = FindFile(file.Name);
                 if (old != null && old.OwnerId != file.OwnerId)
@@ -418,11 +416,7 @@ namespace Evdetec.Server
                 // The owner encrypting a file of the same name again replaces the old record.
                 _files.Remove(old);
                 _files.Add(file);
-                files.Add(new FileParam
-                          {
-                              NewFileName = file.Name, OriginalFileName = file.OriginalName, DataKey = file.DataKey, InitVector = file.InitVector,
-                              KeyTypeId = file.KeyTypeId, ShareLimitTime = file.TtlEncrypt, ItemResult = "1"
-                          });
+                files.Add(new FileParam { NewFileName = file.Name, DataKey = file.DataKey });
             }
             result.Files = files.ToArray();
             return result;
@@ -501,11 +495,25 @@ namespace Evdetec.Server
             List<string> logins = (users ?? new UserParam[0]).Select(u => u.UserLogin).Where(l => !Empty(l)).ToList();
             foreach (Unit unit in shareUnits)
             {
-                if (add) file.Units.Add(unit); else file.Units.Remove(unit);
+                if (add)
+                {
+                    file.Units.Add(unit);
+                }
+                else
+                {
+                    file.Units.Remove(unit);
+                }
             }
             foreach (string login in logins)
             {
-                if (add) file.Users.Add(login); else file.Users.Remove(login);
+                if (add)
+                {
+                    file.Users.Add(login);
+                }
+                else
+                {
+                    file.Users.Remove(login);
+                }
             }
             return new ResponseParam();
         }

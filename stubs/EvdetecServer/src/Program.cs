@@ -5,8 +5,8 @@ using System.Threading;
 namespace Evdetec.Server
 {
     /// <summary>
-    /// Starts the stand-in server on 127.0.0.1 (port from the command line, 5443 by default; an
-    /// optional second argument names the server PFX) and runs it until Enter or Ctrl+C.
+    /// Starts the stand-in server on 127.0.0.1 (port from the command line, 5443 by default) and
+    /// runs it until Enter or Ctrl+C.
     /// </summary>
     public static class Program
     {
@@ -17,16 +17,12 @@ namespace Evdetec.Server
             int port = DefaultPort;
             if (args.Length > 0 && !Int32.TryParse(args[0], out port))
             {
-                Console.Error.WriteLine("Usage: EvdetecServer.exe [port] [server.pfx]");
+                Console.Error.WriteLine("Usage: EvdetecServer.exe [port]");
                 return 1;
             }
 
             using (var server = new StandInServer(port))
             {
-                if (args.Length > 1)
-                {
-                    server.CertificatePath = args[1];
-                }
                 server.Start();
                 Console.WriteLine("Evdetec stand-in server listening on 127.0.0.1:{0} (TLS). Press Enter or Ctrl+C to stop.", server.Port);
 

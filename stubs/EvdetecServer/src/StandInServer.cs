@@ -31,6 +31,11 @@ namespace Evdetec.Server
 
         private static readonly UTF8Encoding _utf8 = new UTF8Encoding(false);
 
+        /// <summary>
+        /// A session idle for longer than this is expired.
+        /// </summary>
+        private static readonly TimeSpan _sessionTimeout = TimeSpan.FromMinutes(30);
+
         private readonly object _lock = new object();
         private readonly Dictionary<string, Handler> _handlers = new Dictionary<string, Handler>();
         private readonly Dictionary<string, string> _mailed = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -44,7 +49,6 @@ namespace Evdetec.Server
         public StandInServer(int port = 0)
         {
             Port = port;
-            SessionTimeout = TimeSpan.FromMinutes(30);
             RegisterCommands();
         }
 
@@ -52,24 +56,13 @@ namespace Evdetec.Server
 
         public int Port { get; private set; }
 
-        /// <summary>
-        /// A session idle for longer than this is expired.
-        /// </summary>
-        public TimeSpan SessionTimeout { get; set; }
-
-        /// <summary>
-        /// The server PFX; when null it is looked up as stubs/EvdetecServer/certs/server.pfx
-        /// above the assembly's folder.
-        /// </summary>
-        public string CertificatePath { get; set; }
-
         #endregion
 
         #region Methods
 
         public void Start()
         {
-            _certificate = new X509Certificate2(CertificatePath ?? FindCertificate(), String.Empty);
+            _certificate = new X509Certificate2(FindCertificate(), String.Empty);
             _listener = new TcpListener(IPAddress.Loopback, Port);
             _listener.Start();
             Port = ((IPEndPoint) _listener.LocalEndpoint).Port;
@@ -143,7 +136,7 @@ namespace Evdetec.Server
                     }
                     continue;
                 }
-                // A thread of its own, so slow handshakes never hold up the client's pool callbacks.
+                // A thread of its own, so a slow handshake never holds up other connections.
                 new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
