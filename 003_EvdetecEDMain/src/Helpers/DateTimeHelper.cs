@@ -30,7 +30,7 @@ namespace Evdetec.ED.Main.Helpers
 
         public DateTime GetVerifyWithServerDateTime()
         {
-            if (_accountService.IsLoggined() && _accountService.Ping())
+            if (_accountService.IsLoggined())
             {
                 try
                 {
@@ -38,7 +38,7 @@ namespace Evdetec.ED.Main.Helpers
                 }
                 catch (Exception)
                 {
-                    // The server went away between the ping and the request: the local clock stands in.
+                    // The server does not answer: the local clock stands in.
                 }
             }
 

@@ -26,7 +26,6 @@ namespace Evdetec.ED.Main.Helpers
             replacer.Register("Invalid login or password.", MessageTranslator.Instance.GetMessage(LocalizableMessage.InvalidEmailOrPasswordError));
             replacer.Register("User not found.", LoginStrings.AccountNotFoundError);
             replacer.Register("Invalid given user state.", LoginStrings.CantLoginEmailNotValidated);
-            replacer.Register("User with this login is already registered.", LoginStrings.EmailAlreadyRegistered);
             replacer.Register("Invalid confirmation code.", LoginStrings.InvalidCustomerID);
             replacer.Register("Current password is invalid.", RegisterStrings.CurrentPasswordisInvalid);
             replacer.Register("The given file does not belong to the user.", CryptographyStrings.GivenFileDoesNotBelongUser);

@@ -410,7 +410,7 @@ namespace Evdetec.ED.Main.Models
             }
 
             // The expiry the server holds is the one that counts; the USB key takes it over.
-            if (registeredKey.DueTo.HasValue && registeredKey.DueTo != hardwareKey.DueTo)
+            if (registeredKey.DueTo != hardwareKey.DueTo)
             {
                 hardwareKey.DueTo = registeredKey.DueTo;
                 hardwareKey.WriteDueTo();

@@ -24,7 +24,6 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         private readonly IEnumerable<string> _existGroups;
         private readonly IShareService _shareService;
         private RelayCommand _cancelCommand;
-        private bool _isBusy;
         private RelayCommand _okCommand;
 
         public AddGroupViewModel(DialogSetting setting, IEnumerable<string> existGroups)
@@ -45,20 +44,6 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
 
         public DialogSetting DialogSetting { get; private set; }
 
-        public bool IsBusy
-        {
-            get { return _isBusy; }
-            set
-            {
-                if (_isBusy == value)
-                {
-                    return;
-                }
-                _isBusy = value;
-                RaisePropertyChanged(nameof(IsBusy));
-            }
-        }
-
         public ObservableCollection<StringSelectableItem> Items { get; private set; }
 
         public RelayCommand OkCommand => _okCommand ?? (_okCommand = new RelayCommand(() => DialogSetting.DialogResult = true));
@@ -77,9 +62,8 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         /// <summary>
         /// Reads the groups page by page until the server's total is reached.
         /// </summary>
-        public void LoadGroups()
+        private void LoadGroups()
         {
-            IsBusy = true;
             Items.Clear();
             try
             {
@@ -103,10 +87,6 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
             catch (ErrorRequestException ex)
             {
                 _logger.LogException(ex);
-            }
-            finally
-            {
-                IsBusy = false;
             }
         }
 

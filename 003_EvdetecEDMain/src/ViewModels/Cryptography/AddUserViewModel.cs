@@ -18,7 +18,7 @@ using GalaSoft.MvvmLight.Command;
 namespace Evdetec.ED.Main.ViewModels.Cryptography
 {
     /// <summary>
-    /// Picks users to share with: ticked contacts and/or new e-mail addresses (separated by ';').
+    /// Picks users to share with: ticked contacts and/or new e-mail addresses (separated by ';' or ',').
     /// SelectedItems stays null unless OK accepted them, because the caller reads it whatever the
     /// dialog result.
     /// </summary>

@@ -14,9 +14,8 @@ using GalaSoft.MvvmLight;
 namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
 {
     /// <summary>
-    /// The group manager's toolbox: the user's saved groups and the group and user items to drag
-    /// onto the diagram. The groups load in the background; AllGroupLoaded is raised on the UI
-    /// scheduler when they are in, also when loading failed.
+    /// The group manager's toolbox: the user's saved groups. The groups load in the background;
+    /// AllGroupLoaded is raised on the UI scheduler when they are in, also when loading failed.
     /// </summary>
     public class ToolBoxViewModel : ViewModelBase
     {
