@@ -18,15 +18,9 @@ namespace DiagramDesigner
 
         protected SelectableDesignerItemViewModelBase(int id, IDiagramViewModel parent)
         {
-            Id = id;
-            Parent = parent;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
-
-        public int Id { get; private set; }
-
-        public IDiagramViewModel Parent { get; private set; }
 
         public bool IsSelected
         {

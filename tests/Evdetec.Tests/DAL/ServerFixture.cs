@@ -44,9 +44,9 @@ namespace Evdetec.Tests.DAL
         /// <summary>
         /// Registers a fresh account without confirming it.
         /// </summary>
-        public string Register(string login = null)
+        public string Register()
         {
-            login = login ?? NewLogin();
+            string login = NewLogin();
             new RegisterLink(DataAccessManager.Instance.DataAccess).Execute(null, new RegisterRequestParam
             {
                 User = login, Password = Password, RegionId = "4", LanguageId = "en", LicenseTypeId = "1", RoleId = "2", OS = "Linux"
@@ -57,9 +57,9 @@ namespace Evdetec.Tests.DAL
         /// <summary>
         /// Registers and confirms a fresh account with the code the server "e-mailed".
         /// </summary>
-        public string RegisterConfirmed(string login = null)
+        public string RegisterConfirmed()
         {
-            login = Register(login);
+            string login = Register();
             new RegisterConfirmLink(DataAccessManager.Instance.DataAccess).Execute(null, new RegisterConfirmRequestParam
             {
                 User = login, Password = Password, Passcode = Server.GetMailedText(login)

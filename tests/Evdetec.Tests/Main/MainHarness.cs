@@ -402,9 +402,9 @@ namespace Evdetec.Tests.Main
         }
 
         /// <summary>
-        /// Logs in through the tray menu's login window; returns the login window's view model.
+        /// Logs in through the tray menu's login window.
         /// </summary>
-        public static LoginViewModel LogIn(string login, string password = ServerFixture.Password)
+        public static void LogIn(string login, string password = ServerFixture.Password)
         {
             Visualizer.Answer<LoginViewModel>(vm =>
             {
@@ -413,7 +413,6 @@ namespace Evdetec.Tests.Main
                 vm.LoginCommand.Execute(null);
             });
             Ui.Run(() => MainWindow.LoginCommand.Execute(null));
-            return Visualizer.Last<LoginViewModel>();
         }
 
         /// <summary>
