@@ -82,10 +82,8 @@ namespace Evdetec.DAL
             var param = new GetAdvertisementRequestParam();
             link.Execute(SessionManager.SessionId, param);
 
-            if (link.Response.IsSuccessfull())
+            if (link.Response.IsSuccessfull() && link.ResponseParam.Advertisements != null)
             {
-                // Throws when a successful reply carries no advertisements, because this path has
-                // no null guard.
                 return link.ResponseParam.Advertisements.FirstOrDefault();
             }
 
@@ -211,9 +209,12 @@ namespace Evdetec.DAL
             var param = new UpdateUserDataRequestParam {Users = users};
             link.Execute(SessionManager.SessionId, param);
 
-            // Returns true even when the server reports failure, because the result is never
-            // checked.
-            return true;
+            if (link.Response.IsSuccessfull())
+            {
+                return true;
+            }
+
+            return false;
         }
     }
 }

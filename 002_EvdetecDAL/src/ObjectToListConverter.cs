@@ -21,11 +21,16 @@ namespace Evdetec.DAL
 
         /// <summary>
         /// A failed array load falls back to reading one object, so a lone object becomes a
-        /// one-element list.
+        /// one-element list; a JSON null stays null.
         /// </summary>
         public override object ReadJson(
             JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             var result = new List<T>();
 
             try

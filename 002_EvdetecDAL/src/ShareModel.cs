@@ -142,10 +142,8 @@ namespace Evdetec.DAL
 
             link.Execute(SessionManager.SessionId, param);
 
-            if (link.Response.IsSuccessfull())
+            if (link.Response.IsSuccessfull() && link.ResponseParam.Files != null)
             {
-                // Throws when a successful reply has no files array, because Files is not
-                // null-checked.
                 return link.ResponseParam.Files.FirstOrDefault();
             }
             

@@ -5,6 +5,8 @@ using Evdetec.DAL;
 using Evdetec.DAL.Links;
 using Evdetec.DAL.Param;
 using Evdetec.DAL.Requests.Params;
+using Evdetec.DAL.Responses;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Evdetec.Tests.DAL
@@ -52,6 +54,15 @@ namespace Evdetec.Tests.DAL
             Assert.Equal(added.Item2, file.DataKey);
             Assert.Equal("report.txt", file.OriginalFileName);
             Assert.NotEqual("1", GetKeyFile(added.Item1, "ff" + InitVector.Substring(2)).ItemResult);
+        }
+
+        [Fact]
+        public void Reply_WithNullKeyAndUserLists_ReadsThemAsNull()
+        {
+            ResponseParam param = JObject.Parse("{\"key\":null,\"user_data\":null}").ToObject<ResponseParam>();
+
+            Assert.Null(param.Keys);
+            Assert.Null(param.Users);
         }
 
         private static FileParam GetKeyFile(string fileName, string initVector)

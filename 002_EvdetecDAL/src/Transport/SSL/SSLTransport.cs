@@ -39,9 +39,8 @@ namespace Evdetec.DAL.Transport.SSL
                 // false.
                 _secureTcpClient.StartConnecting(Server, new IPEndPoint(IPAddress.Parse(Server), Port));
 
-                // Waits up to 10 seconds; true means only that the callback fired, and the result
-                // may still hold an exception with no stream.
-                return _eventConnected.WaitOne(10000);
+                // Waits up to 10 seconds; a result that holds an exception has no stream.
+                return _eventConnected.WaitOne(10000) && _connectionResult.AsyncException == null;
             }
             catch (Exception)
             {

@@ -26,6 +26,11 @@ namespace Evdetec.ED.Main.Services.Impemantation
         public Advertisement GetAdvertisement()
         {
             AdvertisementParam advertisement = _model.GetAdvertisement();
+            if (advertisement == null)
+            {
+                return null;
+            }
+
             return new Advertisement
             {
                 Description = "Download Free apps Today",
