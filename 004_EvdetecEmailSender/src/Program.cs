@@ -17,14 +17,15 @@ namespace Evdetec.EmailSender
                 string arg;
                 string option;
                 // Only the first -i and the first -u are taken; repeated ones and unknown
-                // arguments are skipped. The value is the argument after the flag.
+                // arguments are skipped. The value is the argument after the flag; a flag without
+                // one is skipped too.
                 if (((arg = args[i]) != null) && (((option = arg) == null) || ((option != "-i") ? ((option != "-u") ? (option == "--deleteOriginal") : (recipients == null)) : (archiveFile == null))))
                 {
-                    if (arg == "-i")
+                    if (arg == "-i" && i + 1 < args.Length)
                     {
                         archiveFile = args[++i];
                     }
-                    else if (arg == "-u")
+                    else if (arg == "-u" && i + 1 < args.Length)
                     {
                         recipients = args[++i];
                     }
@@ -57,14 +58,10 @@ namespace Evdetec.EmailSender
             {
                 return -1;
             }
-            finally
+            // Only a sent file is removed; when the popup fails the original stays.
+            if (deleteOriginal && File.Exists(archiveFile))
             {
-                // This runs whether the popup succeeded or threw, so with --deleteOriginal the
-                // file is removed even when -1 is returned.
-                if (deleteOriginal && File.Exists(archiveFile))
-                {
-                    File.Delete(archiveFile);
-                }
+                File.Delete(archiveFile);
             }
             return 0;
         }

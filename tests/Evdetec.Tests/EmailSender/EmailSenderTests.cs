@@ -57,12 +57,17 @@ namespace Evdetec.Tests.EmailSender
         }
 
         [Fact]
-        public void WithoutAnInputFileReturnsMinusOneAndSendsNothing()
+        public void WithoutAnInputFileOrAFailedSendReturnsMinusOneAndDeletesNothing()
         {
             int exitCode = Run("-u", "anna@example.com");
 
             Assert.Equal(-1, exitCode);
             Assert.False(File.Exists(_outbox));
+
+            string file = NewFile("report.pdf.enc");
+            Environment.SetEnvironmentVariable("MAPI_OUTBOX", Path.Combine(_folder, "missing", "outbox.txt"));
+            Assert.Equal(-1, Run("-i", file, "--deleteOriginal"));
+            Assert.True(File.Exists(file));
         }
 
         [Fact]
