@@ -55,10 +55,10 @@ namespace Evdetec.CustomControls.ExtendedDataPicker
 
             bool regularKeys = (key >= 34 && key <= 43) || (key >= 74 && key <= 83);            //FILTERS: digits 0-9 OR numpad digits 0-9
             bool splitKeys = e.Key == Key.OemComma || e.Key == Key.Divide || e.Key == Key.Decimal || e.Key == Key.Oem2 || e.Key == Key.OemPeriod;
-            bool allowedKeys = e.Key == Key.Tab || e.Key == Key.Return;
+            bool allowedKeys = e.Key == Key.Tab || e.Key == Key.Return || e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Left || e.Key == Key.Right;
 
             // Marking the key handled stops the text box from receiving it, so any key outside
-            // these three groups never reaches the field.
+            // these three groups never reaches the field; the editing keys stay allowed.
             if (!regularKeys && !splitKeys && !allowedKeys)
             {
                 //if it does not fit filters mark the key as handled
