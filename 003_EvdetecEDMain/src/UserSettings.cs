@@ -188,17 +188,17 @@ namespace Evdetec.ED.Main {
             return;
          }
 
-         StreamReader sr = new StreamReader(filePath);
-         do {
-            string line = sr.ReadLine();
-            if (!string.IsNullOrEmpty(line)) {
-               var keyValue = line.Split('\t');
-               // Drops the first and last character, the quotes. For example,
-               // "LocalFolder\t\"C:\\Enc\"" gives the value C:\Enc.
-               this[keyValue[0]] = keyValue[1].Substring(1, keyValue[1].Length - 2); //Remove ""
-            }
-         } while (!sr.EndOfStream);
-         sr.Close();
+         using (StreamReader sr = new StreamReader(filePath)) {
+            do {
+               string line = sr.ReadLine();
+               if (!string.IsNullOrEmpty(line)) {
+                  var keyValue = line.Split('\t');
+                  // Drops the first and last character, the quotes. For example,
+                  // "LocalFolder\t\"C:\\Enc\"" gives the value C:\Enc.
+                  this[keyValue[0]] = keyValue[1].Substring(1, keyValue[1].Length - 2); //Remove ""
+               }
+            } while (!sr.EndOfStream);
+         }
       }
 
       public void Save() {

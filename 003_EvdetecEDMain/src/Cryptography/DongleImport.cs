@@ -78,13 +78,15 @@ namespace Evdetec.ED.Main.Cryptography
         /// </summary>
         public static int enumdongle(out DongleContext[] pDongle, ref int nCount)
         {
-            // This 4-byte block is only a placeholder; the native call overwrites pStruct with its
-            // own array pointer, so the allocation is never the memory that gets read.
-            IntPtr pStruct = Marshal.AllocHGlobal(4);
+            // The native call sets pStruct to its own array pointer.
+            IntPtr pStruct = IntPtr.Zero;
 
-            // The native return code is not checked; nCount alone decides how many entries are
-            // read.
-            enumdongle(ref pStruct, ref nCount);
+            // A failed enumeration reads no entries; its code is handed back to the caller.
+            int result = enumdongle(ref pStruct, ref nCount);
+            if (result != 0)
+            {
+                nCount = 0;
+            }
 
             pDongle = new DongleContext[nCount];
 
@@ -100,8 +102,7 @@ namespace Evdetec.ED.Main.Cryptography
 
             free_enum(pStruct);
 
-            // Always returns 0 regardless of what the native enumeration reported.
-            return 0;
+            return result;
         }
 
         #endregion

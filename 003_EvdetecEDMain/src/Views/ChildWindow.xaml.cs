@@ -46,9 +46,13 @@ namespace Evdetec.ED.Main.Views
             base.OnClosed(e);
 
             // The handler is removed before the view model's Close is called, so a close request
-            // raised during that call does not reach this window again.
-            _childViewModel.ChildWindowSetting.RequestClose -= ChildWindowSettingOnRequestClose;
-            _childViewModel.Close();
+            // raised during that call does not reach this window again. A context that is not an
+            // IChildViewModel has nothing to close.
+            if (_childViewModel != null)
+            {
+                _childViewModel.ChildWindowSetting.RequestClose -= ChildWindowSettingOnRequestClose;
+                _childViewModel.Close();
+            }
         }
 
         protected override void OnSourceInitialized(EventArgs e)

@@ -104,6 +104,15 @@ namespace Evdetec.Tests.Main
             Ui.Run(() => MainWindow.ParseArgs(new[] { "skey", encrypted }));
 
             Assert.Contains(CryptographyStrings.TheFileHasBeenShared, Messages.Infos);
+            // Sharing again into the file's own folder, with the file named in another form, leaves the file in place.
+            Visualizer.Answer<SelectDestinationFolderViewModel>(vm =>
+            {
+                vm.FolderPath = _folder;
+                vm.OkCommand.Execute(null);
+            });
+            Visualizer.Answer<SharedEncryptedFileViewModel>(vm => vm.ShareCommand.Execute(null));
+            Ui.Run(() => MainWindow.ParseArgs(new[] { "skey", Path.Combine(_folder, ".", Path.GetFileName(encrypted)) }));
+            Assert.True(File.Exists(encrypted));
             Ui.Run(() => MainWindow.LogoutCommand.Execute(null));
             LogIn(friend);
             Assert.Equal(Content("budget.txt"), Decrypt(Path.Combine(sharedFolder, Path.GetFileName(encrypted))));

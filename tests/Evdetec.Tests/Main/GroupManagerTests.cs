@@ -53,7 +53,21 @@ namespace Evdetec.Tests.Main
             Assert.Contains(GroupManagerStrings.GroupSaved, Messages.Infos);
             var share = ApplicationServicesProvider.Instance.Provider.ShareService;
             Assert.Equal(new[] { friend }, share.GetGroup("", group).UserEmails.ToArray());
-            Assert.Equal(friend, Assert.Single(items.Users).Text);
+            UserDesignerItemViewModel user = Assert.Single(items.Users);
+            Assert.Equal(friend, user.Text);
+
+            // A known contact is preselected; once the text is an unknown address, it is typed in instead.
+            string picked = null;
+            Visualizer.Answer<UserDesignerItemData>(vm =>
+            {
+                picked = vm.SelectedEmail;
+                vm.OkCommand.Execute(null);
+            });
+            Ui.Run(() => user.DoubleClickCommand.Execute(null));
+            Assert.Equal(friend, picked);
+            user.Text = "nobody@example.com";
+            Ui.Run(() => user.DoubleClickCommand.Execute(null));
+            Assert.Null(picked);
 
             Ui.Run(() => manager.DeleteGroupCommand.Execute(null));
             Assert.Contains(GroupManagerStrings.GroupDeleted, Messages.Infos);

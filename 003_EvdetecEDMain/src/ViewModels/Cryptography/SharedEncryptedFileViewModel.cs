@@ -95,9 +95,9 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                 string destinationFolder = dialogVm.GetSelectedFolder();
                 string destinationPath = Path.Combine(destinationFolder, _newFileName);
 
-                // Copying is skipped when the target is the source itself; otherwise a Delete
-                // followed by Copy would destroy the input file.
-                if (!destinationPath.Equals(_inputFileName))
+                // Copying is skipped when the target is the source itself, in whatever case or form
+                // the path is given; otherwise a Delete followed by Copy would destroy the input file.
+                if (!string.Equals(Path.GetFullPath(destinationPath), Path.GetFullPath(_inputFileName), StringComparison.OrdinalIgnoreCase))
                 {
                     if (File.Exists(destinationPath))
                     {

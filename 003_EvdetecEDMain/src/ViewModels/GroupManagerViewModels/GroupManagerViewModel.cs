@@ -212,7 +212,10 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             _onCollectionChangedWaitEventHandle.WaitOne();
             List<SelectableDesignerItemViewModelBase> itemsToDelete = new List<SelectableDesignerItemViewModelBase> { item };
             List<ConnectorViewModel> connectedConnectors = new List<ConnectorViewModel>();
-            foreach (ConnectorViewModel connector in DiagramViewModel.Items.OfType<ConnectorViewModel>())
+            // The connectors are listed on the UI thread, which owns the bound collection.
+            List<ConnectorViewModel> connectors = null;
+            InvokeHelper.Invoke(DispatcherFactory.Instance.GetMainDispatcher(), delegate { connectors = DiagramViewModel.Items.OfType<ConnectorViewModel>().ToList(); });
+            foreach (ConnectorViewModel connector in connectors)
             {
                 if (ItemsToDeleteHasConnector(itemsToDelete, connector.SourceConnectorInfo))
                 {

@@ -60,8 +60,9 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels.ItemViewModels
             } while (skip < totalCount);
 
 
-            // Contacts accumulate in _userList on every double click and _mailInList is never
-            // reset, so once true it stays true.
+            // Contacts accumulate in _userList on every double click; _mailInList is worked out
+            // afresh for the current text.
+            _mailInList = false;
             int userListCount = _userList.Count;
             for (int i = 0; i < userListCount; i++)
             {
