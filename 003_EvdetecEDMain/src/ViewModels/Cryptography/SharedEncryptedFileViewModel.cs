@@ -97,7 +97,8 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
 
                 // Copying is skipped when the target is the source itself, in whatever case or form
                 // the path is given; otherwise a Delete followed by Copy would destroy the input file.
-                if (!string.Equals(Path.GetFullPath(destinationPath), Path.GetFullPath(_inputFileName), StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(Path.GetFullPath(destinationPath), Path.GetFullPath(_inputFileName),
+                        StringComparison.OrdinalIgnoreCase))
                 {
                     if (File.Exists(destinationPath))
                     {

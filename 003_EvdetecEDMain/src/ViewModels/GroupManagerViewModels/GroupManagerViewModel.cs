@@ -214,7 +214,10 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             List<ConnectorViewModel> connectedConnectors = new List<ConnectorViewModel>();
             // The connectors are listed on the UI thread, which owns the bound collection.
             List<ConnectorViewModel> connectors = null;
-            InvokeHelper.Invoke(DispatcherFactory.Instance.GetMainDispatcher(), delegate { connectors = DiagramViewModel.Items.OfType<ConnectorViewModel>().ToList(); });
+            InvokeHelper.Invoke(DispatcherFactory.Instance.GetMainDispatcher(), delegate
+            {
+                connectors = DiagramViewModel.Items.OfType<ConnectorViewModel>().ToList();
+            });
             foreach (ConnectorViewModel connector in connectors)
             {
                 if (ItemsToDeleteHasConnector(itemsToDelete, connector.SourceConnectorInfo))
