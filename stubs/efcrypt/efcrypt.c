@@ -1,7 +1,7 @@
 /*
  * Stand-in for the maker's native efcrypt.dll (AES file encryption and the USB hardware key),
  * which is not available here. Built as libefcrypt.so; Mono resolves DllImport("efcrypt.dll")
- * to it through LD_LIBRARY_PATH. Only the entry points 003 calls through
+ * to it through LD_LIBRARY_PATH. Only the entry points Evdetec.ED.Main calls through
  * Cryptography/AESImport.cs and Cryptography/DongleImport.cs are written.
  *
  * AES: AES-128-CBC with PKCS#7 through OpenSSL's libcrypto. With IsEmembedIV the 16-byte IV is

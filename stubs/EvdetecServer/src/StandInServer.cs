@@ -1,4 +1,4 @@
-// Stand-in of the remote Evdetec server that 002_EvdetecDAL talks to. It answers the commands of
+// Stand-in of the remote Evdetec server that Evdetec.DAL talks to. It answers the commands of
 // Evdetec.DAL.Links.Commands over TLS on 127.0.0.1 (one JSON line in, one JSON line out, one
 // request per connection) and keeps every account, session, key, file, share, unit and advert in
 // memory. Every account is Free; nothing here grants a paid licence or a dongle expiry.
