@@ -46,14 +46,12 @@ namespace Evdetec.CustomControls.ExtendedDataPicker
         }
         private static void PlaceholderPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            IxnorelDatePicker @this = source as IxnorelDatePicker;
-            @this.OnPlaceholderPropertyChanged();
+            IxnorelDatePicker datePicker = source as IxnorelDatePicker;
+            datePicker.OnPlaceholderPropertyChanged();
         }
         private void OnDateTextBoxKeyDown(object sender, KeyEventArgs e)
         {
-            var key = (int)e.Key;
-
-            bool regularKeys = (key >= 34 && key <= 43) || (key >= 74 && key <= 83);            //FILTERS: digits 0-9 OR numpad digits 0-9
+            bool regularKeys = (e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9);            //FILTERS: digits 0-9 OR numpad digits 0-9
             bool splitKeys = e.Key == Key.OemComma || e.Key == Key.Divide || e.Key == Key.Decimal || e.Key == Key.Oem2 || e.Key == Key.OemPeriod;
             bool allowedKeys = e.Key == Key.Tab || e.Key == Key.Return || e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Left || e.Key == Key.Right;
 
@@ -93,8 +91,7 @@ namespace Evdetec.CustomControls.ExtendedDataPicker
             PropertyInfo watermarkProperty = typeof(DatePickerTextBox).GetProperty("Watermark", BindingFlags.NonPublic | BindingFlags.Instance);
             if (watermarkProperty != null)
             {
-                string watermarkValue = this.Placeholder;
-                watermarkProperty.SetValue(_dateTextBox, watermarkValue, null);
+                watermarkProperty.SetValue(_dateTextBox, Placeholder, null);
             }
         }
     }
