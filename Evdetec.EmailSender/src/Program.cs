@@ -14,12 +14,11 @@ namespace Evdetec.EmailSender
             bool deleteOriginal = false;
             for (int i = 0; i < args.Length; i++)
             {
-                string arg;
-                string option;
+                string arg = args[i];
                 // Only the first -i and the first -u are taken; repeated ones and unknown
                 // arguments are skipped. The value is the argument after the flag; a flag without
                 // one is skipped too.
-                if (((arg = args[i]) != null) && (((option = arg) == null) || ((option != "-i") ? ((option != "-u") ? (option == "--deleteOriginal") : (recipients == null)) : (archiveFile == null))))
+                if ((arg != null) && ((arg != "-i") ? ((arg != "-u") ? (arg == "--deleteOriginal") : (recipients == null)) : (archiveFile == null)))
                 {
                     if (arg == "-i" && i + 1 < args.Length)
                     {
