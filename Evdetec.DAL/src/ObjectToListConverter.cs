@@ -14,9 +14,7 @@ namespace Evdetec.DAL
     {
         public override List<T> Create(Type objectType)
         {
-            var result = new List<T>();
-
-            return result;
+            return new List<T>();
         }
 
         /// <summary>
@@ -43,9 +41,9 @@ namespace Evdetec.DAL
                 // Reloads from the same reader after the array attempt threw; this relies on the
                 // reader still being positioned at the object.
                 JObject obj = JObject.Load(reader);
-                T x = new T();
-                serializer.Populate(obj.CreateReader(), x);
-                result.Add(x);
+                T item = new T();
+                serializer.Populate(obj.CreateReader(), item);
+                result.Add(item);
             }
 
             return result;
