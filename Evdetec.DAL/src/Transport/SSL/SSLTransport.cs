@@ -25,7 +25,7 @@ namespace Evdetec.DAL.Transport.SSL
             Server = server;
             Port = port;
             _secureTcpClient = new SecureTcpClient(OnClientConnectionAvailable,
-                IgnoreCertificateErrorsCallback);
+                ValidateServerCertificate);
         }
 
         public override bool Connect()
@@ -77,7 +77,7 @@ namespace Evdetec.DAL.Transport.SSL
         /// <summary>
         /// Chain errors are only logged; any policy error at all rejects the certificate.
         /// </summary>
-        private bool IgnoreCertificateErrorsCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             if ((sslPolicyErrors != SslPolicyErrors.None) && ((sslPolicyErrors & SslPolicyErrors.RemoteCertificateChainErrors) != 0))
             {
