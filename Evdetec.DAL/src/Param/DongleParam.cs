@@ -45,7 +45,7 @@ namespace Evdetec.DAL.Param
         public string ValidHardwareDate { get; set; }
 
         /// <summary>
-        /// Sent as text; the shown code places no rule on its values.
+        /// Sent as text; nothing here places a rule on its values.
         /// </summary>
         [DataMember(Name = "valid_key")]
         public string ValidKey { get; set; }
