@@ -51,11 +51,11 @@ namespace Evdetec.ED.Main.Helpers
             var manager = new HardwareManager();
 
 
-            var theSignatureSerial = _registerHelper.GetVerifiedHardwareKey();
+            var verifiedSerial = _registerHelper.GetVerifiedHardwareKey();
 
             // With no verified serial stored there is nothing to invalidate, so the hardware is
             // not queried.
-            if (string.IsNullOrEmpty(theSignatureSerial))
+            if (string.IsNullOrEmpty(verifiedSerial))
             {
                 return;
             }
@@ -65,7 +65,7 @@ namespace Evdetec.ED.Main.Helpers
 
                 // Если ключ сменился, сбросить проверенный ключ в реестре
 
-                if (hardwareKey.Serial != theSignatureSerial)
+                if (hardwareKey.Serial != verifiedSerial)
                 {
                     this._registerHelper.ClearVerifiedHardwareKey();
                 }

@@ -44,10 +44,10 @@ namespace Evdetec.ED.Main.Helpers
 
         private void WriteDongleDescription()
         {
-            DongleContext theDongleContext = KeyHelper.GetDongleContext(HardwareKey);
-            DongleDescription theDongleDescription = KeyHelper.GetDongleDescription(HardwareKey);
+            DongleContext dongleContext = KeyHelper.GetDongleContext(HardwareKey);
+            DongleDescription dongleDescription = KeyHelper.GetDongleDescription(HardwareKey);
 
-            DongleImport.setdongledesc(ref theDongleContext, ref theDongleDescription);
+            DongleImport.setdongledesc(ref dongleContext, ref dongleDescription);
         }
 
         private void GenerateDigitalSignature(byte[] credentialsHashBytes)
@@ -57,9 +57,9 @@ namespace Evdetec.ED.Main.Helpers
 
             // PBKDF2 with 1000 iterations and a 16-byte salt; the verifier must use the same count
             // and length or comparisons never match.
-            var hashedSignature = new Rfc2898DeriveBytes(credentialsHashBytes, saltBytes, 1000);
+            var deriveBytes = new Rfc2898DeriveBytes(credentialsHashBytes, saltBytes, 1000);
 
-            Buffer.BlockCopy(hashedSignature.GetBytes(16), 0, hashedPasswordBytes, 0, 16);
+            Buffer.BlockCopy(deriveBytes.GetBytes(16), 0, hashedPasswordBytes, 0, 16);
 
             // Благодаря этой строчке ключ помечается как "готовый к внесению в БД"
             this.HardwareKey.DigitalSignature = new DigitalSignature(hashedPasswordBytes, saltBytes, DigitalState.Initialized);
@@ -67,17 +67,16 @@ namespace Evdetec.ED.Main.Helpers
 
         private byte[] GenerateSalt()
         {
-            var theCryptoContext = new CryptContext();
+            var cryptContext = new CryptContext();
             // Only the IV produced for this context is used, as the 16-byte random salt.
-            theCryptoContext.KeySize = 16;
-            int theResult = AESImport.ivgenerate(ref theCryptoContext);
-            if (theResult < 0)
+            cryptContext.KeySize = 16;
+            if (AESImport.ivgenerate(ref cryptContext) < 0)
             {
                 throw new InvalidOperationException();
             }
-            var theSaltBytes = new byte[16];
-            Buffer.BlockCopy(theCryptoContext.AesIV, 0, theSaltBytes, 0, 16);
-            return theSaltBytes;
+            var saltBytes = new byte[16];
+            Buffer.BlockCopy(cryptContext.AesIV, 0, saltBytes, 0, 16);
+            return saltBytes;
         }
     }
 }

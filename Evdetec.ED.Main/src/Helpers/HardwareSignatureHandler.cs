@@ -67,10 +67,10 @@ namespace Evdetec.ED.Main.Helpers
 
                 // Получить вторую часть ключа для верификации из реестра,
                 // которую мы создали при последней успешной авторизации.
-                var theSignatureSerial = RegisterHelper.GetVerifiedHardwareKey();
+                var verifiedSerial = RegisterHelper.GetVerifiedHardwareKey();
 
                 // Если серийник в реестре не соответствует серийнику подключенного ключ, идет верификация
-                if (!hardwareKey.Serial.Equals(theSignatureSerial))
+                if (!hardwareKey.Serial.Equals(verifiedSerial))
                 {
                     return new HardwareSignatureVerifier(hardwareKey);
                 }

@@ -38,14 +38,14 @@ namespace Evdetec.ED.Main.Helpers
 
         private bool VerifyDigitalSignature(byte[] credentialsHashBytes)
         {
-            var theDigitalSignature = this.HardwareKey.DigitalSignature;
+            var digitalSignature = this.HardwareKey.DigitalSignature;
             var verifiedSignatureHash = new byte[16];
 
             // Must mirror the creator: same salt, 1000 iterations, 16 output bytes.
-            var verifiedSignatureBytes = new Rfc2898DeriveBytes(credentialsHashBytes, theDigitalSignature.Salt, 1000);
-            Buffer.BlockCopy(verifiedSignatureBytes.GetBytes(16), 0, verifiedSignatureHash, 0, 16);
+            var deriveBytes = new Rfc2898DeriveBytes(credentialsHashBytes, digitalSignature.Salt, 1000);
+            Buffer.BlockCopy(deriveBytes.GetBytes(16), 0, verifiedSignatureHash, 0, 16);
 
-            return theDigitalSignature.Bytes.SequenceEqual(verifiedSignatureHash);
+            return digitalSignature.Bytes.SequenceEqual(verifiedSignatureHash);
         }
     }
 }
