@@ -59,9 +59,9 @@ namespace Evdetec.ED.Main.Helpers
                 {
                     return false;
                 }
-                string myPath = Path.GetFullPath(path);
+                string fullPath = Path.GetFullPath(path);
 
-                return (myPath == path);
+                return (fullPath == path);
             }
             catch
             {

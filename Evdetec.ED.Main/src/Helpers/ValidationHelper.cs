@@ -11,21 +11,21 @@ namespace Evdetec.ED.Main.Helpers
         /// </summary>
         public static void ClearInvalid(DependencyObject control, DependencyProperty dependencyProperty)
         {
-            var theBindingExpression = BindingOperations.GetBindingExpression(control, dependencyProperty);
-            if (theBindingExpression != null)
+            var bindingExpression = BindingOperations.GetBindingExpression(control, dependencyProperty);
+            if (bindingExpression != null)
             {
-                Validation.ClearInvalid(theBindingExpression);
+                Validation.ClearInvalid(bindingExpression);
             }
         }
 
         public static void MarkInvalid(DependencyObject control, DependencyProperty dependencyProperty, string errorContent)
         {
-            var theBindingExpression = BindingOperations.GetBindingExpression(control, dependencyProperty);
-            if (theBindingExpression != null)
+            var bindingExpression = BindingOperations.GetBindingExpression(control, dependencyProperty);
+            if (bindingExpression != null)
             {
                 // The error is marked manually; ExceptionValidationRule only fills the rule slot
                 // and is never evaluated.
-                Validation.MarkInvalid(theBindingExpression, new ValidationError(new ExceptionValidationRule(), theBindingExpression, errorContent, null));
+                Validation.MarkInvalid(bindingExpression, new ValidationError(new ExceptionValidationRule(), bindingExpression, errorContent, null));
             }
         }
     }
