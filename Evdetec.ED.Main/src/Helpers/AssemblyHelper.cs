@@ -25,8 +25,7 @@ namespace Evdetec.ED.Main.Helpers
         /// <returns></returns>
         public static Version GetAssemblyVersion()
         {
-            var version = Assembly.GetExecutingAssembly().GetName().Version;
-            return version;
+            return Assembly.GetExecutingAssembly().GetName().Version;
         }
 
     }

@@ -50,8 +50,7 @@ namespace Evdetec.ED.Main.Models
                 byte[] initVector = new byte[16];
                 stream.Read(initVector, 0, 16);
                 stream.Close();
-                string initVectorHex = BitConverter.ToString(initVector).Replace("-", string.Empty).ToLower();
-                return initVectorHex;
+                return BitConverter.ToString(initVector).Replace("-", string.Empty).ToLower();
             }
             catch (IOException)
             {
@@ -266,8 +265,7 @@ namespace Evdetec.ED.Main.Models
             {
                 Directory.CreateDirectory(tempFolderPath);
             }
-            string targetFilePath = Path.Combine(tempFolderPath, TargetFileName);
-            return targetFilePath;
+            return Path.Combine(tempFolderPath, TargetFileName);
         }
 
         private void Initialize(string inputFileName, bool isOpen, DecryptionState decryptionState)
