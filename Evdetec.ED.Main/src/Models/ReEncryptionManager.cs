@@ -54,9 +54,9 @@ namespace Evdetec.ED.Main.Models {
         return null;
       }
 
-      string encryptedFileName = manager.TargetFileName;
+      string decryptedFileName = manager.TargetFileName;
 
-      EncryptionManager encryptionManager = EncryptionManager.Create(encryptedFileName);
+      EncryptionManager encryptionManager = EncryptionManager.Create(decryptedFileName);
       encryptionManager.KeyType = KeyType.HardwareKey;
       bool isEncrypted = encryptionManager.Encrypt(EncryptAdditionalAction.ReEncrypt, DestinationFolder.CurrentPlace);
 
@@ -127,8 +127,7 @@ namespace Evdetec.ED.Main.Models {
     #region Workers
 
     private void WorkerOnDoWork(object sender, DoWorkEventArgs e) {
-      string result = ReEncrypt();
-      e.Result = result;
+      e.Result = ReEncrypt();
     }
 
     private void WorkerOnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
