@@ -7,25 +7,23 @@ namespace Evdetec.ED.Main.Models {
   /// </summary>
   public static class KeyHelper {
     /// <summary>
-    /// Преобразовать <paramref name="context" /> в <see cref="DongleContext" />.
+    /// Преобразовать <paramref name="key" /> в <see cref="DongleContext" />.
     /// </summary>
-    /// <param name="context">Преобразуемый объект.</param>
+    /// <param name="key">Преобразуемый объект.</param>
     /// <returns>Результирующий объект.</returns>
-    public static DongleContext GetDongleContext(this Key context) {
+    public static DongleContext GetDongleContext(this Key key) {
       // The serial must be in the "HI-LO" hex form. A serial without a dash throws
       // IndexOutOfRangeException.
-      string[] arrSerial = context.Serial.Split('-');
-      uint serialHi = Convert.ToUInt32(arrSerial[0], 16);
-      uint serialLo = Convert.ToUInt32(arrSerial[1], 16);
+      string[] serialParts = key.Serial.Split('-');
+      uint serialHi = Convert.ToUInt32(serialParts[0], 16);
+      uint serialLo = Convert.ToUInt32(serialParts[1], 16);
 
-      var dongle = new DongleContext {
-        DeveloperId = Convert.ToUInt32(context.DeveloperId, 16),
-        ProductId = Convert.ToUInt32(context.ProductId, 16),
+      return new DongleContext {
+        DeveloperId = Convert.ToUInt32(key.DeveloperId, 16),
+        ProductId = Convert.ToUInt32(key.ProductId, 16),
         SerialHi = serialHi,
         SerialLo = serialLo
       };
-
-      return dongle;
     }
 
     /// <summary>
