@@ -91,7 +91,7 @@ namespace Evdetec.ED.Main.Models {
       DigitalSignature = new DigitalSignature(
         dongleDescription.MasterDigital,
         dongleDescription.Salt,
-        (DigitalState) (Int32) dongleDescription.State
+        (DigitalState) dongleDescription.State
         );
     }
 
@@ -148,7 +148,7 @@ namespace Evdetec.ED.Main.Models {
       }
       set {
         _hexKey = value;
-        // A hex string of odd length drops its last character. A null value throws here.
+        // A hex string of odd length throws here, as does a null value.
         _byteKey = ConvertFromHexString(_hexKey);
       }
     }
