@@ -41,14 +41,14 @@ namespace Evdetec.ED.Main
 
         private void Initialize()
         {
-            string myMD = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string myDocuments = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             SettingsFolderName = "GoCrypt";
-            SettingsFolderPath = System.IO.Path.Combine(myMD, SettingsFolderName);
+            SettingsFolderPath = System.IO.Path.Combine(myDocuments, SettingsFolderName);
             // All three paths nest inside SettingsFolderPath; nothing here creates these folders
             // or files.
-            SettingsCredentialPath = System.IO.Path.Combine(myMD, SettingsFolderName, "credentials.sec");
-            SettingsTempFolderPath = System.IO.Path.Combine(myMD, SettingsFolderName, "Temp");
-            SettingsUserSettingsFolderPath = System.IO.Path.Combine(myMD, SettingsFolderName, "Settings");
+            SettingsCredentialPath = System.IO.Path.Combine(myDocuments, SettingsFolderName, "credentials.sec");
+            SettingsTempFolderPath = System.IO.Path.Combine(myDocuments, SettingsFolderName, "Temp");
+            SettingsUserSettingsFolderPath = System.IO.Path.Combine(myDocuments, SettingsFolderName, "Settings");
         }
         #endregion
 

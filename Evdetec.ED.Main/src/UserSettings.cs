@@ -35,8 +35,8 @@ namespace Evdetec.ED.Main {
             // An absent key and an unparseable value both give LocalDrive.
             if (_values.TryGetValue(nameof(DefaultDestinationFolder), out value)) {
 
-               DestinationFolder d;
-               return Enum.TryParse(value, out d) ? d : DestinationFolder.LocalDrive;
+               DestinationFolder folder;
+               return Enum.TryParse(value, out folder) ? folder : DestinationFolder.LocalDrive;
             }
             return DestinationFolder.LocalDrive;
          }
@@ -50,8 +50,8 @@ namespace Evdetec.ED.Main {
             // differ.
             if (_values.TryGetValue(nameof(DefaultEncryptionKey), out value)) {
 
-               KeyType d;
-               return Enum.TryParse(value, out d) ? d : KeyType.SoftwareKey;
+               KeyType keyType;
+               return Enum.TryParse(value, out keyType) ? keyType : KeyType.SoftwareKey;
             }
             return KeyType.None;
          }
@@ -63,8 +63,8 @@ namespace Evdetec.ED.Main {
             string value;
             if (_values.TryGetValue(nameof(DefaultSharedTarget), out value)) {
 
-               SharedTarget d;
-               return Enum.TryParse(value, out d) ? d : SharedTarget.User;
+               SharedTarget target;
+               return Enum.TryParse(value, out target) ? target : SharedTarget.User;
             }
             return SharedTarget.User;
          }
