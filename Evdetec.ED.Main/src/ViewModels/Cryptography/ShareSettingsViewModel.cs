@@ -1,7 +1,13 @@
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.ObjectModel;
+using System.Windows;
 using Evdetec.CustomControls.Converters;
+using Evdetec.ED.Main.Helpers;
 using Evdetec.ED.Main.Models;
+using Evdetec.ED.Main.Properties;
+using Evdetec.ED.Main.Services.Contracts;
 using Evdetec.ED.Main.ViewModels.Dialog;
 
 namespace Evdetec.ED.Main.ViewModels.Cryptography
