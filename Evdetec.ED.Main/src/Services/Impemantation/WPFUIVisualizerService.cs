@@ -32,9 +32,9 @@ namespace Evdetec.ED.Main.Services.Impemantation {
       }
 
       public GroupManagerWindow ShowGroupManager(object dataContext) {
-         Window groupManagerWindow = new GroupManagerWindow {DataContext = dataContext};
+         var groupManagerWindow = new GroupManagerWindow {DataContext = dataContext};
          groupManagerWindow.Show();
-         return groupManagerWindow as GroupManagerWindow;
+         return groupManagerWindow;
       }
 
       public bool ShowSaveFileDialog(out string selectedPath, string rootFolder = "", string filter = "", string defaultFileName = "") {
