@@ -62,10 +62,10 @@ namespace Evdetec.ED.Main.Services.Impemantation {
       /// created.
       /// </summary>
       private static void ShowTooltip(string message, string caption) {
-         var application = Application.Current.MainWindow as MainWindow;
+         var mainWindow = Application.Current.MainWindow as MainWindow;
          // A timeout of 0 is passed through as is. The balloon always uses the Info icon, whatever
          // the caption is.
-         application?.TaskbarIcon.ShowBalloonTip(0, caption, message, System.Windows.Forms.ToolTipIcon.Info);
+         mainWindow?.TaskbarIcon.ShowBalloonTip(0, caption, message, System.Windows.Forms.ToolTipIcon.Info);
       }
 
       /// <summary>
@@ -98,11 +98,11 @@ namespace Evdetec.ED.Main.Services.Impemantation {
                return CustomDialogResults.Ok;
             case MessageBoxResult.Cancel:
                return CustomDialogResults.Cancel;
-                case MessageBoxResult.Yes:
+            case MessageBoxResult.Yes:
                return CustomDialogResults.Yes;
-                case MessageBoxResult.No:
+            case MessageBoxResult.No:
                return CustomDialogResults.No;
-                default:
+            default:
                return CustomDialogResults.None;
          }
       }
