@@ -27,8 +27,8 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         private readonly IAccountService _accountService;
         private readonly IMessageBoxService _messageBoxService;
         private readonly IShareService _shareService;
-        private string _inputFileName;
-        private string _newFileName;
+        private string _inputFilePath;
+        private string _fileName;
         private IViewModelService _viewModelService;
 
         public SharedEncryptedFileViewModel(string inputFilePath, [NotNull] ChildWindowSetting setting)
@@ -39,9 +39,9 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
             }
 
             ChildWindowSetting = setting;
-            _inputFileName = inputFilePath;
+            _inputFilePath = inputFilePath;
             // Share keys are looked up by bare file name, not full path.
-            _newFileName = Path.GetFileName(inputFilePath);
+            _fileName = Path.GetFileName(inputFilePath);
 
             _viewModelService = ApplicationServicesProvider.Instance.Provider.ViewModelService;
             _accountService = ApplicationServicesProvider.Instance.Provider.AccountService;
@@ -68,8 +68,8 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
             Work work = null;
             try
             {
-                bool shareUser = true;
-                bool deleteUser = true;
+                bool sharesAdded = true;
+                bool sharesDeleted = true;
 
                 // With only single-user permission, more than one listed user stops the share
                 // before the window closes.
@@ -93,11 +93,11 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                 }
 
                 string destinationFolder = dialogVm.GetSelectedFolder();
-                string destinationPath = Path.Combine(destinationFolder, _newFileName);
+                string destinationPath = Path.Combine(destinationFolder, _fileName);
 
                 // Copying is skipped when the target is the source itself, in whatever case or form
                 // the path is given; otherwise a Delete followed by Copy would destroy the input file.
-                if (!string.Equals(Path.GetFullPath(destinationPath), Path.GetFullPath(_inputFileName),
+                if (!string.Equals(Path.GetFullPath(destinationPath), Path.GetFullPath(_inputFilePath),
                         StringComparison.OrdinalIgnoreCase))
                 {
                     if (File.Exists(destinationPath))
@@ -115,24 +115,24 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                         File.Delete(destinationPath);
                     }
 
-                    File.Copy(_inputFileName, destinationPath);
+                    File.Copy(_inputFilePath, destinationPath);
                 }
 
                 // Revocations run before additions, so a name removed and re-added in one session
                 // ends up shared.
                 if (_deleteGroupList.Count != 0 || _deleteUserList.Count != 0)
                 {
-                    deleteUser = _shareService.DeleteShareKey(_newFileName, _deleteUserList, _deleteGroupList);
+                    sharesDeleted = _shareService.DeleteShareKey(_fileName, _deleteUserList, _deleteGroupList);
                 }
 
                 if (UserList.Count != 0 || GroupList.Count != 0)
                 {
-                    shareUser = _shareService.AddShareKey(_newFileName, UserList, GroupList);
+                    sharesAdded = _shareService.AddShareKey(_fileName, UserList, GroupList);
                 }
 
                 // Success is reported only when both the delete and add calls succeed; either
                 // false cancels the work item.
-                if (shareUser && deleteUser)
+                if (sharesAdded && sharesDeleted)
                 {
                     work.End();
                     _messageBoxService.ShowInformation(CryptographyStrings.TheFileHasBeenShared);
@@ -151,8 +151,8 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                         {
                             foreach (string groupName in GroupList)
                             {
-                                Group gr = _shareService.GetGroup("", groupName);
-                                dstEmailAddresses.AddRange(gr.UserEmails);
+                                Group group = _shareService.GetGroup("", groupName);
+                                dstEmailAddresses.AddRange(group.UserEmails);
                             }
                         }
 
@@ -163,7 +163,7 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                         var args = new List<string>
                                        {
                                            "-i", 
-                                           string.Format("\"{0}\"", _inputFileName)
+                                           string.Format("\"{0}\"", _inputFilePath)
                                        };
 
                         if (dstEmailAddresses.Any())
@@ -197,10 +197,10 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         {
             // Names containing "_f" followed by a dot or the end, e.g. "doc_f.txt", are
             // re-encrypted first; share keys load once that finishes.
-            bool isReEncrypt = Regex.IsMatch(_inputFileName, @"_f(\.|$)");
+            bool isReEncrypt = Regex.IsMatch(_inputFilePath, @"_f(\.|$)");
             if (isReEncrypt)
             {
-                var manager = new ReEncryptionManager(_inputFileName);
+                var manager = new ReEncryptionManager(_inputFilePath);
                 manager.ReEncryptionEnd += ReEncryptionEnd;
                 IsBusy = true;
                 manager.ReEncryptAsync();
@@ -234,7 +234,7 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
 
                 // Server-side shares are merged into the defaults without duplicating names
                 // already present.
-                FileParam fileParam = _shareService.GetShareKey(_newFileName);
+                FileParam fileParam = _shareService.GetShareKey(_fileName);
                 if (fileParam != null)
                 {
                     if (fileParam.Units != null)
@@ -279,9 +279,9 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                 return;
             }
 
-            string inputFileFolder = Path.GetDirectoryName(_inputFileName);
-            _newFileName = eventArgs.Data;
-            _inputFileName = Path.Combine(inputFileFolder, _newFileName);
+            string inputFileFolder = Path.GetDirectoryName(_inputFilePath);
+            _fileName = eventArgs.Data;
+            _inputFilePath = Path.Combine(inputFileFolder, _fileName);
 
             InitializeShareKey();
             IsBusy = false;
