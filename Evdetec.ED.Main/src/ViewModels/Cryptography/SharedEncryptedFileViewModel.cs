@@ -104,7 +104,7 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
                     {
                         CustomDialogResults result =
                             _messageBoxService.ShowOkCancel(
-                                string.Format(CryptographyStrings.FileAlreadyExistsDoYouWantToReplaceIt),
+                                CryptographyStrings.FileAlreadyExistsDoYouWantToReplaceIt,
                                 CustomDialogIcons.Question);
                         if (result != CustomDialogResults.Ok)
                         {
