@@ -219,17 +219,17 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         {
             // ToList forces the dialog result once, so Any and Except below do not re-run the
             // enumeration.
-            IEnumerable<string> addGroup = _viewModelService.ShowAddGroup(GroupList).ToList();
-            if (!addGroup.Any())
+            IEnumerable<string> pickedGroups = _viewModelService.ShowAddGroup(GroupList).ToList();
+            if (!pickedGroups.Any())
                 return;
 
-            var addGroupList = addGroup.Except(GroupList).ToList();
-            if (!addGroupList.Any())
+            var newGroups = pickedGroups.Except(GroupList).ToList();
+            if (!newGroups.Any())
                 return;
 
-            foreach (string s in addGroupList)
+            foreach (string groupName in newGroups)
             {
-                GroupList.Add(s);
+                GroupList.Add(groupName);
             }
 
             // The collection already notifies per Add; this extra notification refreshes bindings
@@ -242,16 +242,16 @@ namespace Evdetec.ED.Main.ViewModels.Cryptography
         /// </summary>
         private void ExecuteAddUserCommand()
         {
-            IEnumerable<string> addUser = _viewModelService.ShowAddUser(UserList).ToList();
-            if (!addUser.Any())
+            IEnumerable<string> pickedUsers = _viewModelService.ShowAddUser(UserList).ToList();
+            if (!pickedUsers.Any())
                 return;
-            List<string> addUserList = addUser.Except(UserList).ToList();
-            if (!addUserList.Any())
+            List<string> newUsers = pickedUsers.Except(UserList).ToList();
+            if (!newUsers.Any())
                 return;
 
-            foreach (string s in addUserList)
+            foreach (string userName in newUsers)
             {
-                UserList.Add(s);
+                UserList.Add(userName);
             }
             RaisePropertyChanged("UserList");
         }
