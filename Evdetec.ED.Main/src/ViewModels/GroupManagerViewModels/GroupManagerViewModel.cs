@@ -143,12 +143,11 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             return CustomDialogResults.OK;
         }
 
-        private ConnectorViewModel AddConnector(DesignerItemViewModel from, DesignerItemViewModel to)
+        private ConnectorViewModel CreateConnector(DesignerItemViewModel from, DesignerItemViewModel to)
         {
-            ConnectorViewModel connector = new ConnectorViewModel(
+            return new ConnectorViewModel(
                 new FullyCreatedConnectorInfo(from, ConnectorOrientation.Bottom),
                 new FullyCreatedConnectorInfo(to, ConnectorOrientation.Top));
-            return connector;
         }
 
         /// <summary>
@@ -164,7 +163,7 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             ObservableCollection<SelectableDesignerItemViewModelBase> diagramItems = DiagramViewModel.Items;
             GroupDesignerItemViewModel groupItem =
                 diagramItems.OfType<GroupDesignerItemViewModel>().First();
-            ConnectorViewModel connector = AddConnector(groupItem, item);
+            ConnectorViewModel connector = CreateConnector(groupItem, item);
 
             // Items is bound to the view, so the add is done on the main dispatcher and not on the
             // worker thread.
@@ -520,7 +519,7 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
                 {
                     UserDesignerItemViewModel emailItem = new UserDesignerItemViewModel(0, DiagramViewModel, startUserWidth, 200,
                         email);
-                    ConnectorViewModel connector = AddConnector(groupItem, emailItem);
+                    ConnectorViewModel connector = CreateConnector(groupItem, emailItem);
 
                     diagramItems.Add(emailItem);
                     diagramItems.Add(connector);
