@@ -498,7 +498,7 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             {
                 _currentGroup = group;
 
-                int startUserWidth = 150;
+                int userLeft = 150;
                 ObservableCollection<SelectableDesignerItemViewModelBase> diagramItems = DiagramViewModel.Items;
 
                 int userCount = group.UserEmails.Count();
@@ -509,15 +509,15 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
                 int totalUsersWidth = (userCount * 65) + ((userCount - 1) * 35);
                 // Users start at x = 150, so this offset puts the group node midway between the
                 // first and the last user.
-                double newGroupWidth = startUserWidth + (totalUsersWidth - 65) / 2;
-                GroupDesignerItemViewModel groupItem = new GroupDesignerItemViewModel(0, DiagramViewModel, newGroupWidth, 70,
+                double groupLeft = userLeft + (totalUsersWidth - 65) / 2;
+                GroupDesignerItemViewModel groupItem = new GroupDesignerItemViewModel(0, DiagramViewModel, groupLeft, 70,
                     group.Name);
 
                 diagramItems.Add(groupItem);
 
                 foreach (string email in group.UserEmails)
                 {
-                    UserDesignerItemViewModel emailItem = new UserDesignerItemViewModel(0, DiagramViewModel, startUserWidth, 200,
+                    UserDesignerItemViewModel emailItem = new UserDesignerItemViewModel(0, DiagramViewModel, userLeft, 200,
                         email);
                     ConnectorViewModel connector = CreateConnector(groupItem, emailItem);
 
@@ -526,11 +526,11 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
 
                     // Each user is placed 100 units to the right of the previous one: a 65-wide
                     // box plus a 35-unit gap.
-                    startUserWidth += 100;
+                    userLeft += 100;
                 }
                 // The diagram is widened to fit the last user plus a margin. After n users,
-                // startUserWidth is 150 + 100n.
-                DiagramViewModel.Width = startUserWidth + 130;
+                // userLeft is 150 + 100n.
+                DiagramViewModel.Width = userLeft + 130;
             }
             _isLoadingDiagram = false;
         }
