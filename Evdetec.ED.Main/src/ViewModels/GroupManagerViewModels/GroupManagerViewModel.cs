@@ -235,10 +235,10 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             InvokeHelper.Invoke(DispatcherFactory.Instance.GetMainDispatcher(), delegate
             {
                 foreach (
-                        SelectableDesignerItemViewModelBase selectableDesignerItemViewModelBase in
+                        SelectableDesignerItemViewModelBase itemToDelete in
                             itemsToDelete)
                         diagramItems.Remove(
-                            selectableDesignerItemViewModelBase);
+                            itemToDelete);
             });
         }
 
@@ -395,7 +395,7 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             for (int i = 0; i < int.MaxValue; i++)
             {
                 string result = "NewGroup" + i;
-                if (ToolBoxViewModel.GroupList.All(a => a.Name != result))
+                if (ToolBoxViewModel.GroupList.All(group => group.Name != result))
                 {
                     return result;
                 }
@@ -445,9 +445,9 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
             _onCollectionChangedWaitEventHandle.Set();
         }
 
-        private bool ItemsToDeleteHasConnector(List<SelectableDesignerItemViewModelBase> itemsToRemove, FullyCreatedConnectorInfo connector)
+        private bool ItemsToDeleteHasConnector(List<SelectableDesignerItemViewModelBase> itemsToRemove, FullyCreatedConnectorInfo connectorInfo)
         {
-            return itemsToRemove.Contains(connector.DataItem);
+            return itemsToRemove.Contains(connectorInfo.DataItem);
         }
 
         private void OnAllGroupLoaded(object sender, EventArgs e)
@@ -551,8 +551,8 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
                     new Size(350, 160));
 
                 UserDesignerItemData detail = new UserDesignerItemData(dialogSetting);
-                bool? showDialog = _visualizerService.ShowDialog(detail, false, ResizeMode.NoResize);
-                if (showDialog.HasValue && showDialog.Value)
+                bool? dialogResult = _visualizerService.ShowDialog(detail, false, ResizeMode.NoResize);
+                if (dialogResult.HasValue && dialogResult.Value)
                 {
                     // An e-mail picked from the list wins over one typed in.
                     string email = detail.SelectedEmail ?? detail.Email;
@@ -645,18 +645,18 @@ namespace Evdetec.ED.Main.ViewModels.GroupManagerViewModels
                 }
             }
 
-            if (groupItems.Any(a => string.IsNullOrEmpty(a.Text)))
+            if (groupItems.Any(item => string.IsNullOrEmpty(item.Text)))
             {
                 _messageBoxService.ShowError(GroupManagerStrings.NoGroupNameError);
                 return ReturnFalseParseDiagram(out group);
             }
-            if (connectedUserItems.Any(a => string.IsNullOrEmpty(a.Text)))
+            if (connectedUserItems.Any(item => string.IsNullOrEmpty(item.Text)))
             {
                 _messageBoxService.ShowError(GroupManagerStrings.UserItemHasEmptyEmailError);
                 return ReturnFalseParseDiagram(out group);
             }
 
-            group = new Group(groupName, connectedUserItems.Select(s => s.Text));
+            group = new Group(groupName, connectedUserItems.Select(item => item.Text));
             return true;
         }
 
