@@ -6,7 +6,6 @@
  * OK, and the e-mail is also checked when focus moves to the password.
  */
 using System;
-using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
@@ -125,11 +124,11 @@ namespace Evdetec.ED.Main.Views.Cryptography
             if (PasswordTextBox.SecurePassword.Length == 0)
             {
                 ValidationHelper.MarkInvalid(PasswordTextBox,
-                    TextBox.TagProperty, LoginStrings.PasswordRequired);
+                    PasswordBox.TagProperty, LoginStrings.PasswordRequired);
                 return false;
             }
 
-            ValidationHelper.ClearInvalid(PasswordTextBox, TextBox.TagProperty);
+            ValidationHelper.ClearInvalid(PasswordTextBox, PasswordBox.TagProperty);
 
             return true;
         }
@@ -145,8 +144,7 @@ namespace Evdetec.ED.Main.Views.Cryptography
 
             // The pattern is tried only after the empty case is handled, so each failure gets its
             // own message.
-            Regex emailregrex = RegexRegistry.Instance.Email;
-            if (!emailregrex.IsMatch(LoginTextBox.Text))
+            if (!RegexRegistry.Instance.Email.IsMatch(LoginTextBox.Text))
             {
                 ValidationHelper.MarkInvalid(LoginTextBox,
                     TextBox.TextProperty, LoginStrings.WrongEmail);
