@@ -49,7 +49,7 @@ namespace Evdetec.ED.Main.Views
         public MainWindow()
         {
             InitializeComponent();
-            DataContextChanged += DataContextLoaded;
+            DataContextChanged += Window_DataContextChanged;
             WorkWatcher.Default.WorkWatcherStatusChanged += WorkWatcherStatusChanged;
             TaskbarIcon = new AnimatedNotifyIcon
             {
@@ -105,7 +105,7 @@ namespace Evdetec.ED.Main.Views
         /// Click handlers are attached on every DataContext change. A second assignment adds
         /// duplicate handlers.
         /// </summary>
-        private void DataContextLoaded(object sender, DependencyPropertyChangedEventArgs e)
+        private void Window_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (DataContext is MainWindowViewModel viewModel)
             {
