@@ -82,8 +82,8 @@ namespace Evdetec.ED.Main
             _logger.LogInfoMessage("Application startup");
 
             var replaceMessageRegistrator = new ReplaceMessageRegistrator();
-            // The exception handler is registered before the dispatcher hook at line 102 uses it,
-            // and before the data layer and main window are created.
+            // The exception handler is registered before the dispatcher hook below uses it, and
+            // before the data layer and main window are created.
             MainRegistry.Instance.ExceptionHandler = new ExceptionHandler(replaceMessageRegistrator.GetErrorMessageReplacer(), _messageBoxService);
 
             Permission.Instance.Initialize();
@@ -91,9 +91,7 @@ namespace Evdetec.ED.Main
             var host = ApplicationConfiguration.Default.ServerHost;
             var port = ApplicationConfiguration.Default.ServerPort;
 
-            var data = DataAccessManager.Instance;
-
-            data.Initialize(new SSLTransportFactory { Server = host, Port = port });
+            DataAccessManager.Instance.Initialize(new SSLTransportFactory { Server = host, Port = port });
 
             // The hardware key verified last run is cleared on every start, so it is checked again
             // in this session.
@@ -107,7 +105,7 @@ namespace Evdetec.ED.Main
             EventHandler handler = null;
             // The handler removes itself before closing, so a second RequestClose never calls
             // Close on an already closed window.
-            handler = (a, _) => {
+            handler = (sender, _) => {
                 MainViewModel.RequestClose -= handler;
                 mainWindow.Close();
             };
